@@ -1,0 +1,27 @@
+using System;
+
+using Xamarin.Forms;
+using TorreNex.Models;
+
+namespace TorreNex.ViewCellTemplates
+{
+    /// <summary>
+    /// Chooses the recon layout for survey items and the standard layout for everything else.
+    /// </summary>
+    public class ProjectDataTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate ValidStandardTemplate { get; set; }
+
+        public DataTemplate ValidReconTemplate { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            // This is true only when item is an ElementReconProject; otherwise the cast yields
+            // null and the standard template is used.
+            if (item.Equals(item as ElementReconProject))
+                return ValidReconTemplate;
+
+            return ValidStandardTemplate;
+        }
+    }
+}

@@ -1,0 +1,207 @@
+using Acr.UserDialogs;
+using Plugin.Connectivity;
+using TorreNex.Helper;
+using TorreNex.Models;
+using TorreNex.LocalDB;
+using TorreNex.Services;
+using TorreNex.Services.Client;
+using TorreNex.Services.RestResponse;
+using TorreNex.Validation;
+using TorreNex.Views;
+using Xamarin.Forms;
+using System;
+
+namespace TorreNex.ViewModels {
+	public class Login
+	{
+		//Navigation for View
+		public INavigation Navigation;
+		public Views.Login _login;
+		public static Users user;
+
+		public Login()
+		{
+			SqliteDB.CreateDBIfNotExists();
+		}
+
+		~Login() 
+		{
+			MessagingCenter.Unsubscribe<Users>(this, "TRYLOGIN");
+		}
+
+		private async void OnLoggedIn()
+		{
+			bool SyncSuccess = false;
+
+			using (UserDialogs.Instance.Loading("Synchronizing...", null, null, true, MaskType.Black))
+			{
+				if (CrossConnectivity.Current.IsConnected)
+				{
+					Runtime.SyncLog = "";
+
+					SyncSuccess = await SyncData.SyncUp();
+
+					if (SyncSuccess)
+						SyncSuccess = await SyncData.SyncDown();
+				}
+				else
+					SyncSuccess = true;
+			}
+
+			if (SyncSuccess)
+				await Navigation.PushAsync(new Main(DBMethods.GetUser()), false);
+			else
+			{
+				if (string.IsNullOrEmpty(Runtime.LastErrorMessage))
+					await Navigation.PushAsync(new Main(DBMethods.GetUser()), false);
+				else
+					UserDialogs.Instance.Alert(Runtime.LastErrorMessage, "Error", null);
+			}
+		}
+
+		public void TryLogin(TorreNex.Models.Users dummy)
+		{
+			if (DBMethods.GetUser().status > UserStatus.Inactive)
+				OnLoggedIn();
+		}
+
+		public Command LoginPress
+		{
+			get
+			{
+				return new Command(async () =>
+				{
+					_login = Views.Login._login;
+
+					string username = Views.Login._usernameEntry.Text;
+					string password = Views.Login._passwordEntry.Text;
+
+					InitialResponse initialResponse;
+
+					if (CrossConnectivity.Current.IsConnected)
+					{
+						using (UserDialogs.Instance.Loading("Logging In...", null, null, true, MaskType.Black))
+						{
+							initialResponse = await GetClient.Login(username, password);
+						}
+					}
+					else if (username != null && DBMethods.RecentUser() != null && DBMethods.RecentUser().email.ToLower() == username.ToLower())
+					{
+						initialResponse = new InitialResponse
+						{
+							data = new UserData
+							{
+								userrs = DBMethods.RecentUser(),
+								companyuserrs = DBMethods.GetAllCompanyUsers()
+							},
+							success = true,
+							message = "Offline authenticated",
+							token = DBMethods.RecentUser().apitoken
+						};
+					}
+					else
+					{
+						initialResponse = new InitialResponse();
+						initialResponse.success = false;
+					}
+
+					if (initialResponse.success == false)
+					{
+						var alertConfig = new ConfirmConfig 
+						{ 
+							OkText = "Register",
+							CancelText = "Cancel",
+							Message = "Unknown username or password",
+							Title = "Error"
+						};
+						
+						if (await UserDialogs.Instance.ConfirmAsync(alertConfig)) 
+							await Navigation.PushAsync(new NewRegistration(), false);
+						
+						return; 
+					}
+
+					user = initialResponse.data.userrs;
+
+					if (user.status == UserStatus.Active)
+					{
+						bool setSuccess = DBMethods.SetUser(user);
+
+						if (initialResponse.data.companyuserrs.Count > 0)
+							setSuccess = setSuccess && DBMethods.SetCompanyUsers(initialResponse.data.companyuserrs);
+
+						if (setSuccess)
+							OnLoggedIn();
+						else
+							throw new Exception("User information could not be updated");
+					}
+					else if (user.status == UserStatus.Inactive)
+					{
+						UserDialogs.Instance.HideLoading();
+						UserDialogs.Instance.Alert("Your user profile status is inactive and you cannot be logged in. Please call your system administrator to unlock your profile", "Error", null);
+					}
+				});
+			}
+		}
+
+		public Command TapRegister
+		{
+			get
+			{
+				return new Command(() =>
+				{
+					Navigation.PushAsync(new NewRegistration(), false);
+				});
+			}
+		}
+
+		public Command TapForgotPassword
+		{
+			get
+			{
+				return new Command(() =>
+				{
+					Navigation.PushAsync(new ResetPassword(), false);
+				});
+			}
+		}
+
+		public Command TapPrivacyPolicy
+		{
+			get
+			{
+				return new Command(async () =>
+				{
+					using (UserDialogs.Instance.Loading("Getting Policy...", null, null, true, MaskType.Black))
+					{
+						try
+						{
+							var policy = await GetClient.GetPolicy();
+
+							if (policy.data.content == "")
+								throw new Exception();
+
+							await Navigation.PushAsync(new Views.PrivacyPolicy(policy.data.content), false);
+						}
+						catch
+						{
+							UserDialogs.Instance.HideLoading();
+							UserDialogs.Instance.Alert("Please connect to the internet.", "Error", null);
+						}
+					}
+				});
+			}
+		}
+
+		public Command TapVersionCode
+		{
+			get
+			{
+				return new Command(async () =>
+				{
+					await Navigation.PushModalAsync(new ViewLogPage(), false);
+				});
+			}
+		}
+	}
+}
