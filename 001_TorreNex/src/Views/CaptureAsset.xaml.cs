@@ -1,0 +1,176 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using Acr.UserDialogs;
+using Plugin.Media;
+using Rg.Plugins.Popup.Extensions;
+using TorreNex.Helper;
+using TorreNex.Models;
+using TorreNex.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TorreNex.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CaptureAsset : ContentPage
+    {
+        private AssetProject project;
+        private AssetElement element;
+        private string qrcode;
+        private string picturepath;
+        private bool updating;
+        private ObservableCollection<Retailers> retailers = new ObservableCollection<Retailers>();
+        private ObservableCollection<Regions> regions = new ObservableCollection<Regions>();
+        private ObservableCollection<Stores> stores = new ObservableCollection<Stores>();
+        private ObservableCollection<AssetElement> elements = new ObservableCollection<AssetElement>();
+
+        public CaptureAsset(AssetProject _project)
+        {
+            InitializeComponent();
+            project = _project;
+            lblProject.Text = project.name;
+            pkrRetailer.ItemsSource = retailers;
+            pkrRegion.ItemsSource = regions;
+            pkrStore.ItemsSource = stores;
+
+            var cache = DBMethods.GetCache();
+            updating = true;
+            pkrRetailer.SelectedItem = SetPickerData.Retailers<AssetUniverse>(retailers, cache.retailerid, project.id);
+            pkrRegion.SelectedItem = SetPickerData.Regions<AssetUniverse>(regions, cache.regionid, project.id, cache.retailerid);
+            pkrStore.SelectedItem = SetPickerData.Stores<AssetUniverse>(stores, cache.retailerid, cache.regionid, cache.storeid, project.id);
+            updating = false;
+
+            MessagingCenter.Subscribe<SearchPage, AssetElement>(this, "NewSelectedAssetElement", (sender, selected) =>
+            {
+                element = selected;
+                btnElement.Text = element.name;
+                qrcode = null;
+                lblCode.Text = "QR Code: ";
+                codeLayout.IsVisible = element.hasqrcode;
+            });
+        }
+
+        private void RetailerChanged(object sender, EventArgs e)
+        {
+            var retailer = pkrRetailer.SelectedItem as Retailers;
+            if (updating || retailer == null)
+                return;
+            updating = true;
+            SetPickerData.PopulateRegions<AssetUniverse>(regions, retailer.id, project.id);
+            SetPickerData.PopulateStores<AssetUniverse>(stores, retailer.id);
+            updating = false;
+        }
+
+        private void RegionChanged(object sender, EventArgs e)
+        {
+            var retailer = pkrRetailer.SelectedItem as Retailers;
+            var region = pkrRegion.SelectedItem as Regions;
+            if (updating || region == null)
+                return;
+            updating = true;
+            SetPickerData.Stores<AssetUniverse>(stores, retailer == null ? 0 : retailer.id, region.id, 0, project.id);
+            updating = false;
+        }
+
+        private async void SelectElement(object sender, EventArgs e)
+        {
+            SetPickerData.AssetElements(elements, project.id, 0);
+            if (elements.Count == 0)
+            {
+                UserDialogs.Instance.Alert("This project has no assets.", "Alert");
+                return;
+            }
+            await Navigation.PushPopupAsync(new SearchPage(elements), false);
+        }
+
+        private async void ScanCode(object sender, EventArgs e)
+        {
+            var scanner = Constants.ZXingScannerPage;
+            bool hasScanned = false;
+            scanner.Title = "Scan QR Code";
+            scanner.OnScanResult += (result) =>
+            {
+                if (hasScanned)
+                    return;
+                scanner.IsScanning = false;
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    hasScanned = true;
+                    qrcode = result.Text;
+                    lblCode.Text = "QR Code: " + qrcode;
+                    await Navigation.PopAsync(false);
+                });
+            };
+            await Navigation.PushAsync(scanner, false);
+        }
+
+        private async void TakePhoto(object sender, EventArgs e)
+        {
+            await CrossMedia.Current.Initialize();
+            var photo = await CrossMedia.Current.TakePhotoAsync(Constants.StoreCameraMediaOptions);
+            if (photo == null)
+                return;
+            picturepath = await UIHelper.ResizeAndSave(photo);
+            photo.Dispose();
+            if (picturepath == null)
+            {
+                UserDialogs.Instance.Alert("The photo could not be saved.", "Alert");
+                return;
+            }
+            imgPhoto.Source = picturepath;
+        }
+
+        private async void Capture(object sender, EventArgs e)
+        {
+            var store = pkrStore.SelectedItem as Stores;
+            if (store == null || store.id <= 0)
+            {
+                UserDialogs.Instance.Alert("Please select a store.", "Alert");
+                return;
+            }
+            if (element == null)
+            {
+                UserDialogs.Instance.Alert("Please select an asset.", "Alert");
+                return;
+            }
+            if (element.hasqrcode && string.IsNullOrEmpty(qrcode))
+            {
+                UserDialogs.Instance.Alert("Please scan the asset's QR code.", "Alert");
+                return;
+            }
+            if (picturepath == null)
+            {
+                UserDialogs.Instance.Alert("Please take a photo.", "Alert");
+                return;
+            }
+
+            var capture = new AssetCapture
+            {
+                assetid = project.id,
+                assetelementid = element.id,
+                storeid = store.id,
+                qrcode = element.hasqrcode ? qrcode : "N/A",
+                picture = Path.GetFileName(picturepath),
+                picturepath = picturepath,
+                captured_at = string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now)
+            };
+            if (DBMethods.CountDuplicateAssetCapture(element, capture) > 0)
+            {
+                UserDialogs.Instance.Alert("This asset has already been captured.", "Duplicate");
+                return;
+            }
+            try
+            {
+                DBMethods.InsertCapture(capture, false);
+            }
+            catch (Exception x)
+            {
+                UserDialogs.Instance.Alert(x.Message, "Alert");
+                return;
+            }
+            await UserDialogs.Instance.AlertAsync("The asset has been captured.", "Captured", "OK");
+            await Navigation.PopAsync(false);
+        }
+    }
+}
