@@ -136,7 +136,7 @@ namespace TorreNex.ViewCellTemplates
                                 {
                                     try
                                     {
-                                        DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
+                                        await DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
                                     }
                                     catch (Exception x)
                                     {
@@ -156,7 +156,7 @@ namespace TorreNex.ViewCellTemplates
                                 {
                                     try
                                     {
-                                        DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
+                                        await DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
                                     }
                                     catch (Exception x)
                                     {
@@ -182,7 +182,7 @@ namespace TorreNex.ViewCellTemplates
                                 {
                                     try
                                     {
-                                        DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
+                                        await DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
                                     }
                                     catch (Exception x)
                                     {
@@ -201,7 +201,7 @@ namespace TorreNex.ViewCellTemplates
                                 {
                                     try
                                     {
-                                        DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
+                                        await DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
                                     }
                                     catch (Exception x)
                                     {

@@ -148,7 +148,7 @@ namespace TorreNex.ViewCellTemplates
                                     {
                                         try
                                         {
-                                            DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
                                         }
                                         catch (Exception exception)
                                         {
@@ -166,7 +166,7 @@ namespace TorreNex.ViewCellTemplates
                                     {
                                         try
                                         {
-                                            DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
                                         }
                                         catch (Exception exception)
                                         {

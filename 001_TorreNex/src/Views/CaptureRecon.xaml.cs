@@ -96,7 +96,7 @@ namespace TorreNex.Views
                 UserDialogs.Instance.Alert("Please select a store.", "Alert");
                 return;
             }
-            if (element == null || element.sqliteid == null)
+            if (element == null)
             {
                 UserDialogs.Instance.Alert("Please select an element.", "Alert");
                 return;
