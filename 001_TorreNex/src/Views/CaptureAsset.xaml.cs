@@ -149,11 +149,11 @@ namespace TorreNex.Views
             {
                 assetid = project.id,
                 assetelementid = element.id,
+                name = element.name,
                 storeid = store.id,
                 qrcode = element.hasqrcode ? qrcode : "N/A",
                 picture = Path.GetFileName(picturepath),
-                picturepath = picturepath,
-                captured_at = string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now)
+                picturepath = picturepath
             };
             if (DBMethods.CountDuplicateAssetCapture(element, capture) > 0)
             {

@@ -200,8 +200,7 @@ namespace TorreNex.Views
                 qrcode = ScanResult.Instance.Barcode,
                 price = ScanResult.Instance.recsellingprice,
                 picture = Path.GetFileName(picturepath),
-                picturepath = picturepath,
-                captured_at = string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now)
+                picturepath = picturepath
             };
             if (DBMethods.CountSKUCapture(element, capture) > 0)
             {

@@ -111,12 +111,11 @@ namespace TorreNex.Views
             {
                 elementreconid = project.id,
                 campaignid = project.campaignid,
-                campaignelementid = element.campaignelementid,
+                elementid = element.campaignelementid,
                 storeid = store.id,
                 qrcode = element.qrcode,
                 picture = Path.GetFileName(picturepath),
-                picturepath = picturepath,
-                captured_at = string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now)
+                picturepath = picturepath
             };
             try
             {
