@@ -136,10 +136,10 @@ namespace TorreNex.ViewCellTemplates
 
             // Paths are relative to the AssetWrapper bound to the cell: capturedAsset, retailer,
             // region and store must be its members.
-            description.SetBinding(Label.TextProperty, "capturedAsset.description");
+            description.SetBinding(Label.TextProperty, "capturedAsset.name");
             // The {0:N} format only changes numeric values; string values show as they are, e.g.
             // "Barcode:123456".
-            barcode.SetBinding(Label.TextProperty, new Binding("capturedAsset.barcode", stringFormat: "Barcode:{0:N}"));
+            barcode.SetBinding(Label.TextProperty, new Binding("capturedAsset.qrcode", stringFormat: "Barcode:{0:N}"));
             retailer.SetBinding(Label.TextProperty, new Binding("retailer.name", stringFormat: "Retailer:{0:N}"));
             region.SetBinding(Label.TextProperty, new Binding("region.name", stringFormat: "Region:{0:N}"));
             store.SetBinding(Label.TextProperty, new Binding("store.name", stringFormat: "Store:{0:N}"));

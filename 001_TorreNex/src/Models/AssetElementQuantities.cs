@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace TorreNex.Models
+{
+    public class AssetElementQuantities
+    {
+        [PrimaryKey]
+        public int id { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using SQLite;
+using TorreNex.Services.RestResponse;
+
+namespace TorreNex.Models
+{
+    public class ElementReconCapture : ISync
+    {
+        [PrimaryKey, AutoIncrement]
+        public int? sqliteid { get; set; }
+
+        public int campaignid { get; set; }
+
+        public int elementid { get; set; }
+
+        public string picture { get; set; }
+
+        public string picturepath { get; set; }
+
+        [JsonConverter(typeof(StringEnumConverter))]
+        public SyncResultCode status { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorreNex.Services.RestResponse
+{
+    public class QuickSyncResponse
+    {
+    }
+}
