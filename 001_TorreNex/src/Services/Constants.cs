@@ -20,7 +20,7 @@ namespace TorreNex.Services
         /// Every address below is built from this base at type initialisation; it must end with "/"
         /// since the paths are appended without one.
         /// </summary>
-        private static string serverAddress = "https://admin.trackserver.example/";
+        private static string serverAddress = Environment.GetEnvironmentVariable("TORRENEX_SERVER") ?? "https://admin.trackserver.example/";
 
         public static string GET_TOKEN_REQUEST = serverAddress + "api/get_authtoken";
         public static string GET_COMPANIES = serverAddress + "api/get_user_companies";

@@ -62,7 +62,7 @@ namespace TorreNex.Services
 
             try
             {
-                var downloadSQL = await Client.DownloadFile("https://admin.fieldsync.example/api/get_latest_db?token=" + DBMethods.GetUser().apitoken, "test.sql");
+                var downloadSQL = await Client.GetClient.DownloadFile((System.Environment.GetEnvironmentVariable("TORRENEX_DB_SERVER") ?? "https://admin.fieldsync.example/") + "api/get_latest_db?token=" + DBMethods.GetUser().apitoken, "test.sql");
                 if(String.IsNullOrEmpty(downloadSQL))
                 {
                     Runtime.SyncDownBusy = false;
