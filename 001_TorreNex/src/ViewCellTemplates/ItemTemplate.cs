@@ -23,7 +23,7 @@ namespace TorreNex.ViewCellTemplates
             // This is read once, when the cell is built. A cell created before
             // ListItems.Navigation is set keeps a null navigator, and its taps then fail into the
             // alert.
-            Navigation = ListItems.Navigation;
+            Navigation = ViewModels.ListItems.Navigation;
             _projectCategory = new Categories();
             // The empty command makes taps on the padding do nothing, so only the View and Capture
             // labels act.
@@ -34,7 +34,7 @@ namespace TorreNex.ViewCellTemplates
                     {
                      // The branch strings must match ListItems._selectedItem exactly. Any other
                      // value makes the tap do nothing.
-                     if (ListItems._selectedItem == "Campaigns")
+                     if (Views.ListItems._selectedItem == "Campaigns")
                         {
                              // "as" yields null when the bound item is a different type. Reading
                              // .id then throws, and the catch below shows that as an alert.
@@ -42,18 +42,18 @@ namespace TorreNex.ViewCellTemplates
                              // The project is reloaded by primary key, so the page gets the stored
                              // record rather than the list row. false turns off the push
                              // animation.
-                             await Navigation.PushAsync(new ViewCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)),false);
+                             await Navigation.PushAsync(new Views.ViewCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)),false);
                         }
-                        else if (ListItems._selectedItem == "New Products")
+                        else if (Views.ListItems._selectedItem == "New Products")
                         {
                             npd_project = BindingContext as NPDProject;
                             await Navigation.PushAsync(new ViewNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                         }
                     
-                        else if (ListItems._selectedItem == "Assets")
+                        else if (Views.ListItems._selectedItem == "Assets")
                         {
                             asset_project = BindingContext as AssetProject;
-                            await Navigation.PushAsync(new ViewAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
+                            await Navigation.PushAsync(new Views.ViewAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                         }
                     }
                     catch (Exception x)
@@ -73,7 +73,7 @@ namespace TorreNex.ViewCellTemplates
                 {
                     try
                     {
-                        if (ListItems._selectedItem == "Campaigns")
+                        if (Views.ListItems._selectedItem == "Campaigns")
                         {
                             campaign_project = BindingContext as CampaignProject;
                             // The using block closes the loading dialog on every path out of it,
@@ -127,7 +127,7 @@ namespace TorreNex.ViewCellTemplates
                                 }
                             }
                         }
-                        else if (ListItems._selectedItem == "New Products")
+                        else if (Views.ListItems._selectedItem == "New Products")
                         {
                             npd_project = BindingContext as NPDProject;
                             using (UserDialogs.Instance.Loading("Detecting Location...", null, null, true, MaskType.None))
@@ -173,7 +173,7 @@ namespace TorreNex.ViewCellTemplates
                                 }
                             }
                         }
-                        else if (ListItems._selectedItem == "Assets")
+                        else if (Views.ListItems._selectedItem == "Assets")
                         {
                             asset_project = BindingContext as AssetProject;
                             using (UserDialogs.Instance.Loading("Detecting Location...", null, null, true, MaskType.None))

@@ -22,7 +22,7 @@ namespace TorreNex.ViewCellTemplates
 		{
             // Navigation is taken from ListItems when the cell is built, so every cell pushes onto
             // that page's navigation stack.
-            Navigation = ListItems.Navigation;
+            Navigation = ViewModels.ListItems.Navigation;
             _projectCategory = new Categories();
             // A no-op tap on the outer layout, so taps on the row background do nothing; only the
             // labels act.
@@ -34,9 +34,9 @@ namespace TorreNex.ViewCellTemplates
 			var viewCommand = new TapGestureRecognizer();
 			viewCommand.Command = new Command(async () =>
 			{
-                if (ListItems._selectedItem == "Assets")
+                if (Views.ListItems._selectedItem == "Assets")
                 {
-                    await Navigation.PushAsync(new ViewAsset(DBMethods.GetAssetProjectByPk(_project.id)), false);
+                    await Navigation.PushAsync(new Views.ViewAsset(DBMethods.GetAssetProjectByPk(_project.id)), false);
                 }
               
 			});
@@ -44,7 +44,7 @@ namespace TorreNex.ViewCellTemplates
 			var captureCommand = new TapGestureRecognizer();
 			captureCommand.Command = new Command(async () =>
 			{
-                if (ListItems._selectedItem == "Assets")
+                if (Views.ListItems._selectedItem == "Assets")
                 {
                     // The cache is refreshed for this project before the capture page is built, so
                     // that page loads current AssetUniverse data.
@@ -59,7 +59,7 @@ namespace TorreNex.ViewCellTemplates
             var editCommand = new TapGestureRecognizer();
             editCommand.Command = new Command(() =>
             {
-                    if (ListItems._selectedItem == "Assets")
+                    if (Views.ListItems._selectedItem == "Assets")
                     {
                         Navigation.PushAsync(new EditAsset(DBMethods.GetAssetProjectByPk(_project.id)), false);
                     }

@@ -1,4 +1,3 @@
-using TorreNex.Helpful_Classes;
 using TorreNex.Models;
 using TorreNex.Services;
 using TorreNex.Views;

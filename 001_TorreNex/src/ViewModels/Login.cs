@@ -6,7 +6,6 @@ using TorreNex.LocalDB;
 using TorreNex.Services;
 using TorreNex.Services.Client;
 using TorreNex.Services.RestResponse;
-using TorreNex.Validation;
 using TorreNex.Views;
 using Xamarin.Forms;
 using System;
@@ -49,11 +48,11 @@ namespace TorreNex.ViewModels {
 			}
 
 			if (SyncSuccess)
-				await Navigation.PushAsync(new Main(DBMethods.GetUser()), false);
+				await Navigation.PushAsync(new Views.Main(DBMethods.GetUser()), false);
 			else
 			{
 				if (string.IsNullOrEmpty(Runtime.LastErrorMessage))
-					await Navigation.PushAsync(new Main(DBMethods.GetUser()), false);
+					await Navigation.PushAsync(new Views.Main(DBMethods.GetUser()), false);
 				else
 					UserDialogs.Instance.Alert(Runtime.LastErrorMessage, "Error", null);
 			}
@@ -116,7 +115,7 @@ namespace TorreNex.ViewModels {
 						};
 						
 						if (await UserDialogs.Instance.ConfirmAsync(alertConfig)) 
-							await Navigation.PushAsync(new NewRegistration(), false);
+							await Navigation.PushAsync(new Views.NewRegistration(), false);
 						
 						return; 
 					}
@@ -150,7 +149,7 @@ namespace TorreNex.ViewModels {
 			{
 				return new Command(() =>
 				{
-					Navigation.PushAsync(new NewRegistration(), false);
+					Navigation.PushAsync(new Views.NewRegistration(), false);
 				});
 			}
 		}
@@ -161,7 +160,7 @@ namespace TorreNex.ViewModels {
 			{
 				return new Command(() =>
 				{
-					Navigation.PushAsync(new ResetPassword(), false);
+					Navigation.PushAsync(new Views.ResetPassword(), false);
 				});
 			}
 		}

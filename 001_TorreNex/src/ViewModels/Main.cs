@@ -29,7 +29,7 @@ namespace TorreNex.ViewModels
         public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
         /// Handles the PopContext sent under "CaptureConfirmImageResult". A Menu result passes 2 to
-        /// PopFromPopupConfirm and a Campaign result passes 1. Any other result does nothing.
+        /// PopFromPopupConfirm and a Continue result passes 1. Any other result does nothing.
         /// </summary>
         private void CaptureConfirmImageResult(NavigationHelper.PopContext popContext)
         {
@@ -37,7 +37,7 @@ namespace TorreNex.ViewModels
             {
                 NavigationHelper.PopFromPopupConfirm(Navigation, 2);
             }
-            else if (popContext.PopResult == NavigationHelper.PopResult.Campaign)
+            else if (popContext.PopResult == NavigationHelper.PopResult.Continue)
             {
                 NavigationHelper.PopFromPopupConfirm(Navigation, 1);
             }
@@ -221,7 +221,7 @@ namespace TorreNex.ViewModels
             {
                 return new Command(() =>
                 {
-                    Navigation.PushAsync(new RegisteredCompanies(), false);
+                    Navigation.PushAsync(new Views.RegisteredCompanies(), false);
                 });
             }
         }
@@ -270,7 +270,7 @@ namespace TorreNex.ViewModels
                     {
                         content = DBMethods.GetPrivacyPolicy();
                     }
-                    Navigation.PushAsync(new PrivacyPolicy(content), false);
+                    Navigation.PushAsync(new Views.PrivacyPolicy(content), false);
                 });
             }
         }

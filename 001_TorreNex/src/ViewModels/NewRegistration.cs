@@ -64,7 +64,7 @@ namespace TorreNex.ViewModels
                             if (result.data.content == "")
                                 throw new Exception();
 
-                            await Navigation.PushAsync(new PrivacyPolicy(result.data.content), false);
+                            await Navigation.PushAsync(new Views.PrivacyPolicy(result.data.content), false);
                         }
                         catch
                         {

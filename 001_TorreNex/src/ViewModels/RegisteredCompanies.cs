@@ -64,7 +64,7 @@ namespace TorreNex.ViewModels
                     using (UserDialogs.Instance.Loading("Getting Policy...", null, null, true, MaskType.None))
                         file = FileIO.ReadPolicy("privacy-policy");
 
-                    this.Navigation.PushAsync(new PrivacyPolicy(file), false);
+                    this.Navigation.PushAsync(new Views.PrivacyPolicy(file), false);
                 });
             }
         }
@@ -111,7 +111,7 @@ namespace TorreNex.ViewModels
                 return new Command(() =>
                 {
                     /* Add Company */
-                    this.Navigation.PushAsync(new AddCompany(), false);
+                    this.Navigation.PushAsync(new Views.AddCompany(), false);
                 });
             }
         }

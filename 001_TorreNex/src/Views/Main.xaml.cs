@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using TorreNex.LocalDB;
 using TorreNex.Services;
 using TorreNex.Models;
-using TorreNex.ModelDB;
 using TorreNex.Helper;
 using Acr.UserDialogs;
 

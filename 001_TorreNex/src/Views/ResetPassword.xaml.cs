@@ -8,8 +8,6 @@ using TorreNex.ViewModels;
 using Newtonsoft.Json;
 using System.Net.Http;
 
-using TorreNex.Helpers;
-using TorreNex.Interface;
 
 namespace TorreNex.Views
 {

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using TorreNex.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorreNex.Messages;
 
 namespace TorreNex.Views
 {

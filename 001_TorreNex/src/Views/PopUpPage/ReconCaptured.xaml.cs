@@ -1,6 +1,6 @@
 using System;
 
-using TorreNex.Helper.NavigationHelper;
+using static TorreNex.Helper.NavigationHelper;
 
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
