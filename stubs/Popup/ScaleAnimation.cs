@@ -1,0 +1,31 @@
+// Stand-in for Rg.Plugins.Popup's ScaleAnimation: holds the settings the XAML gives; a text screen does not animate.
+using Rg.Plugins.Popup.Enums;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Enums
+{
+    public enum MoveAnimationOptions
+    {
+        Center,
+        Left,
+        Right,
+        Top,
+        Bottom
+    }
+}
+
+namespace Rg.Plugins.Popup.Animations
+{
+    public class ScaleAnimation
+    {
+        public MoveAnimationOptions PositionIn { get; set; }
+        public MoveAnimationOptions PositionOut { get; set; }
+        public double ScaleIn { get; set; }
+        public double ScaleOut { get; set; }
+        public uint DurationIn { get; set; }
+        public uint DurationOut { get; set; }
+        public Easing EasingIn { get; set; }
+        public Easing EasingOut { get; set; }
+        public bool HasBackgroundAnimation { get; set; }
+    }
+}
