@@ -1264,7 +1264,8 @@ namespace TorreNex.Services
             {
                 // For example, run on 15 Jul, this deletes asset projects that ended before 15 Jan
                 // of the same year.
-                var projects = conn.Table<AssetProject>().Where(a => a.enddate < DateTime.Now.AddMonths(-_monthsKeepHistorical));
+                var keepFrom = DateTime.Now.AddMonths(-_monthsKeepHistorical);
+                var projects = conn.Table<AssetProject>().Where(a => a.enddate < keepFrom);
                 // Children are deleted before their parent: captures first, then elements, then
                 // universe rows, then the project. No child row is left pointing at a deleted
                 // parent.
