@@ -14,6 +14,12 @@ namespace TorreNex.Models
 
         public int elementid { get; set; }
 
+        public int elementreconid { get; set; }
+
+        public int storeid { get; set; }
+
+        public string qrcode { get; set; }
+
         public string picture { get; set; }
 
         public string picturepath { get; set; }

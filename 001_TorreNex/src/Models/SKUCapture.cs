@@ -18,6 +18,8 @@ namespace TorreNex.Models
 
         public string qrcode { get; set; }
 
+        public float price { get; set; }
+
         public string picture { get; set; }
 
         public string picturepath { get; set; }
