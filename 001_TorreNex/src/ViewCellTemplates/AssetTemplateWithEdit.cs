@@ -34,7 +34,7 @@ namespace TorreNex.ViewCellTemplates
 
             // Navigation is copied from EditAsset once, when the cell is built, so every cell
             // pushes onto the stack EditAsset held at that moment.
-            Navigation = EditAsset.Navigation;
+            Navigation = Views.EditAsset.Navigation;
 
 
 
