@@ -110,16 +110,16 @@ namespace Server
             return true;
         }
 
-        // Stores one uploaded capture; a capture this user already sent with that sqliteid is a duplicate.
+        // Stores one uploaded capture; the same capture (same sqliteid and fields) sent again by this user is a duplicate.
         public int PutCapture(string kind, JsonObject user, JsonObject capture)
         {
             var rows = (state["captures"][kind] ??= new JsonArray()).AsArray();
-            if (rows.Any(r => Int(r["userid"]) == Int(user["id"]) && Int(r["sqliteid"]) == Int(capture["sqliteid"])))
-                return 2;
             var row = Copy(capture);
+            row.Remove("status");
+            if (rows.Any(r => Int(r["userid"]) == Int(user["id"]) && row.All(c => JsonNode.DeepEquals(c.Value, r[c.Key]))))
+                return 2;
             row["id"] = NextId(rows);
             row["userid"] = Int(user["id"]);
-            row["status"] = 1;
             rows.Add(row);
             return 1;
         }
@@ -128,7 +128,7 @@ namespace Server
         public int PutPicture(JsonObject user, string type, int sqliteid, byte[] bytes, JsonObject fields)
         {
             var capture = (state["captures"][type] as JsonArray)?.Select(r => r.AsObject())
-                .FirstOrDefault(r => Int(r["userid"]) == Int(user["id"]) && Int(r["sqliteid"]) == sqliteid);
+                .LastOrDefault(r => Int(r["userid"]) == Int(user["id"]) && Int(r["sqliteid"]) == sqliteid);
             if (capture == null)
                 return 5;
             var name = type + "-" + Int(capture["id"]) + ".jpg";
@@ -143,7 +143,7 @@ namespace Server
         public void PutLog(JsonObject user, string log) =>
             File.AppendAllText(Path.Combine(folder, "log.txt"), DateTime.UtcNow.ToString("u") + " user " + Int(user["id"]) + Environment.NewLine + log + Environment.NewLine);
 
-        // The stored picture of the user's companies' asset capture of that element (and code, when given).
+        // The picture of the latest stored asset capture of that element (and code, when given).
         public string AssetPicture(string elementId, string qrCode)
         {
             var capture = (state["captures"]["AssetCapture"] as JsonArray)?.Select(r => r.AsObject()).LastOrDefault(r =>
