@@ -41,7 +41,6 @@ namespace Server
             foreach (var key in new[] { "captures", "downloads" })
                 state[key] ??= new JsonObject();
             state["pictures"] ??= new JsonArray();
-            state["changed"] ??= DateTime.UtcNow.Ticks;
             Save();
         }
 
@@ -106,7 +105,8 @@ namespace Server
             if (CompanyUsers.Any(cu => Int(cu["userid"]) == Int(user["id"]) && Int(cu["companyid"]) == Int(company["id"])))
                 return false;
             CompanyUsers.Add(new JsonObject { ["id"] = NextId(CompanyUsers), ["userid"] = Int(user["id"]), ["companyid"] = Int(company["id"]), ["status"] = 0 });
-            state["changed"] = DateTime.UtcNow.Ticks;
+            // The user's companies changed, so the user's data is new until the next download.
+            state["downloads"].AsObject().Remove(Text(user["id"]));
             return true;
         }
 
@@ -187,12 +187,8 @@ namespace Server
             return string.Join("#LB#", statements);
         }
 
-        // True when data changed since the user's last download (or there was none).
-        public bool Changed(JsonObject user)
-        {
-            var last = state["downloads"][Text(user["id"])];
-            return last == null || last.GetValue<long>() < state["changed"].GetValue<long>();
-        }
+        // True when the user's data changed since the user's last download (or there was none).
+        public bool Changed(JsonObject user) => state["downloads"][Text(user["id"])] == null;
 
         static string Literal(JsonNode value)
         {
