@@ -1,6 +1,5 @@
 // Stand-in for the backend's data store: the seed, users, tokens and uploads, kept as one JSON file.
 using System.Globalization;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -43,8 +42,6 @@ namespace Server
             state["pictures"] ??= new JsonArray();
             Save();
         }
-
-        public string Folder => folder;
 
         JsonObject Tables => state["tables"].AsObject();
         JsonArray Users => state["users"].AsArray();
