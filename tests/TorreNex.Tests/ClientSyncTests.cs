@@ -28,7 +28,8 @@ namespace TorreNex.Tests
 
         public ClientSyncTests()
         {
-            Directory.CreateDirectory(home);
+            // .NET on Linux gives the Personal folder as $HOME/Documents, and only once it exists.
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             _ = started.Value;
             SqliteDB.CreateDBIfNotExists();
@@ -47,8 +48,9 @@ namespace TorreNex.Tests
         AssetCapture Capture(byte[] photo)
         {
             var name = "1-" + Guid.NewGuid().ToString("N") + ".jpg";
-            Directory.CreateDirectory(Path.Combine(home, "TorrenexImages"));
-            File.WriteAllBytes(Path.Combine(home, "TorrenexImages", name), photo);
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "TorrenexImages");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, name), photo);
             return DBMethods.InsertCapture(new AssetCapture { assetid = 1, assetelementid = 1, storeid = 1, name = "Branded Fridge",
                 qrcode = "QR-" + Guid.NewGuid().ToString("N"), picture = name, picturepath = Path.Combine("TorrenexImages", name) });
         }
