@@ -27,7 +27,8 @@ namespace TorreNex.Tests
         public CaptureTests()
         {
             home = Path.Combine(Path.GetTempPath(), "torrenex-capture-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            // .NET on Linux gives the Personal folder as $HOME/Documents, and only once it exists.
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
@@ -60,11 +61,8 @@ namespace TorreNex.Tests
             return Do("(Scan)");
         }
 
-        // The camera asks for an image file; a fresh photo each time, a second apart, as the app
-        // names its photos to the second.
-        string TakePhoto()
+        string Photo()
         {
-            Thread.Sleep(1100);
             string file = Path.Combine(home, Guid.NewGuid().ToString("N") + ".jpg");
             using (var bitmap = new SKBitmap(64, 48))
             {
@@ -72,8 +70,16 @@ namespace TorreNex.Tests
                 using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80))
                     File.WriteAllBytes(file, data.ToArray());
             }
+            return file;
+        }
+
+        // The camera asks for an image file; photos are taken a second apart, as the app names its
+        // photos to the second.
+        string TakePhoto()
+        {
+            Thread.Sleep(1100);
             Assert.Contains("Image file to photograph", Do("(Take Photo)"));
-            return Phone.Do(file);
+            return Phone.Do(Photo());
         }
 
         // Refresh on Main uploads every capture and its picture; the server keeps both.
@@ -162,7 +168,6 @@ namespace TorreNex.Tests
                 Phone.Do("1");
             }
             Phone.Do("back");
-
             Phone.Do("back");
             RefreshUploads<AssetCapture>(1, "AssetCapture");
         }
@@ -171,7 +176,7 @@ namespace TorreNex.Tests
         public void CaptureRecon_ScannedPlacement_ReconCapturedDoneReturnsToList_RefreshUploads()
         {
             // The placement the recon finds: a floor stand captured in the recon's campaign.
-            string photo = TakePhotoFile();
+            string photo = Photo();
             DBMethods.InsertCapture(new CampaignCapture { campaignid = 1, campaignelementid = 2, storeid = 1, qrcode = "FS-" + code, picture = Path.GetFileName(photo), picturepath = photo });
 
             OpenList("Element Recon");
@@ -186,18 +191,6 @@ namespace TorreNex.Tests
             Phone.Do("back");
             RefreshUploads<ElementReconCapture>(1, "ElementReconCapture");
             Assert.Equal("FS-" + code, DBMethods.SelectAll<ElementReconCapture>().Single().qrcode);
-        }
-
-        string TakePhotoFile()
-        {
-            string file = Path.Combine(home, "placement.jpg");
-            using (var bitmap = new SKBitmap(64, 48))
-            {
-                bitmap.Erase(SKColors.Teal);
-                using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80))
-                    File.WriteAllBytes(file, data.ToArray());
-            }
-            return file;
         }
     }
 }
