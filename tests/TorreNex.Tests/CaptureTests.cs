@@ -19,7 +19,7 @@ namespace TorreNex.Tests
     /// FreshMart Rosebank, then Main's Refresh uploading them with their pictures.
     /// </summary>
     [Collection("server")]
-    public class CaptureTests
+    public class CaptureTests : IDisposable
     {
         readonly string home;
         readonly string code = Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -37,6 +37,11 @@ namespace TorreNex.Tests
             Do("Password:", "field123");
             Do("(Login)");
             Phone.WaitFor("== TorreNex ==");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(home, true);
         }
 
         // Taps the numbered item whose line shows the text, or types into it.

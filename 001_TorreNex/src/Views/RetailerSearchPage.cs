@@ -148,6 +148,8 @@ namespace TorreNex.Views
 
             _topStack.Children.Add(_searchText);
             _topStack.Children.Add(_valueList);
+            _bottomStack.Children.Add(_swOther);
+            _bottomStack.Children.Add(_lblOther);
 
             _mainStack.Children.Add(_topStack);
             _mainStack.Children.Add(_bottomStack);
