@@ -1,5 +1,4 @@
 using Android.Graphics.Drawables;
-using Plugin.CurrentActivity;
 using TorreNex.Helper;
 using System;
 using System.IO;
