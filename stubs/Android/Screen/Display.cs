@@ -137,12 +137,17 @@ namespace Android.Screen
         /// </summary>
         void UpdateShown()
         {
+            foreach (PopupPage popup in PopupNavigation.PopupStack)
+                EnablePlatform(popup);
             for (int i = 0; i < 10; i++)
             {
                 Page root = Root();
                 if (root == null)
                     return;
                 Page leaf = Leaf(root);
+                for (Page page = root; page != leaf; page = ((IPageContainer<Page>)page).CurrentPage)
+                    EnablePlatform(page);
+                EnablePlatform(leaf);
                 if (root == shownRoot && leaf == shownLeaf)
                     return;
                 Page oldRoot = shownRoot;
@@ -160,6 +165,14 @@ namespace Android.Screen
                     leaf.SendAppearing();
                 }
             }
+        }
+
+        /// <summary>
+        /// Marks a shown page as having its renderer, as the real platform does; a page holds its alerts until then.
+        /// </summary>
+        static void EnablePlatform(Page page)
+        {
+            page.IsPlatformEnabled = true;
         }
 
         public string Render()
