@@ -265,7 +265,7 @@ namespace Android.Screen
                 case Label label:
                     string text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(span => span.Text)) : label.Text;
                     if (!string.IsNullOrEmpty(text))
-                        pieces.Add(text);
+                        pieces.Add(text.All(c => c >= '\uE000' && c <= '\uF8FF') ? "<icon " + string.Join(" ", text.Select(c => ((int)c).ToString("x"))) + ">" : text);
                     break;
                 case Entry entry:
                     pieces.Add(Number(entry, numbered) + entry.Placeholder + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text));
@@ -337,6 +337,12 @@ namespace Android.Screen
             for (int i = 0; i < cells.Count; i++)
             {
                 Cell cell = cells[i];
+                // A row whose view takes taps itself gives the touch to that view, not to the list.
+                if (cell is ViewCell tappedCell && tappedCell.View != null && tappedCell.View.IsVisible && Tappable(tappedCell.View))
+                {
+                    Walk(tappedCell.View, pieces, numbered);
+                    continue;
+                }
                 string number = Number(cell, numbered, list, i);
                 var inner = new List<string>();
                 switch (cell)
