@@ -62,12 +62,13 @@ namespace Android.Screen
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             try
             {
+                // Each pop is posted to the loop; the second call returns once they have run.
                 Loop.Invoke(() =>
                 {
-                    while (PopupNavigation.PopupStack.Count > 0)
+                    foreach (PopupPage popup in PopupNavigation.PopupStack)
                         PopupNavigation.PopAsync(false);
-                    UserDialogs.LoadingTitle = null;
                 }, TimeSpan.FromSeconds(5));
+                Loop.Invoke(() => UserDialogs.LoadingTitle = null, TimeSpan.FromSeconds(5));
             }
             catch (Exception e)
             {
