@@ -12,6 +12,8 @@ namespace Launcher
             string data = Path.GetFullPath(Environment.GetEnvironmentVariable("TORRENEX_DATA") ?? ".torrenex-data");
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("HOME", data);
+            // .NET on Linux takes SpecialFolder.Personal from XDG_DOCUMENTS_DIR (else $HOME/Documents).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", data);
 
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
             Console.Write(Phone.Text);
