@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using TorreNex.Services;
 using TorreNex.Services.Client;
 using TorreNex.Services.RestResponse;
 using System;
@@ -67,14 +66,22 @@ namespace TorreNex.ViewModels
         {
             get
             {
-                return new Command(() =>
+                return new Command(async () =>
                 {
-                    string file = "";
-                    // Same stored policy file as the registered companies page this one opens from.
                     using (UserDialogs.Instance.Loading("Getting Policy...", null, null, true, MaskType.None))
-                        file = FileIO.ReadPolicy("privacy-policy");
+                        try
+                        {
+                            var result = await GetClient.GetPolicy();
+                            if (result.data.content == "")
+                                throw new Exception();
 
-                    Navigation.PushAsync(new Views.PrivacyPolicy(file), false);
+                            await Navigation.PushAsync(new Views.PrivacyPolicy(result.data.content), false);
+                        }
+                        catch
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            UserDialogs.Instance.Alert("Please connect to the internet.", "Error");
+                        }
                 });
             }
         }

@@ -68,7 +68,6 @@ namespace TorreNex.ViewModels
             {
                 return new Command(async () =>
                 {
-                    // Reached from the login page, so the policy is fetched as the login page does.
                     using (UserDialogs.Instance.Loading("Getting Policy...", null, null, true, MaskType.None))
                         try
                         {
