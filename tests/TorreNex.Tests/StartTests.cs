@@ -24,6 +24,8 @@ namespace TorreNex.Tests
             var home = Path.Combine(Path.GetTempPath(), "torrenex-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
+            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
         }
