@@ -28,9 +28,10 @@ namespace TorreNex.Tests
 
         public ClientSyncTests()
         {
-            // .NET on Linux gives the Personal folder as $HOME/Documents, and only once it exists.
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
+            Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             _ = started.Value;
             SqliteDB.CreateDBIfNotExists();
         }
