@@ -19,9 +19,10 @@ namespace TorreNex.Tests
 
         public ListTests()
         {
-            // .NET on Linux gives the Personal folder as $HOME/Documents, and only once it exists.
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
+            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
             Phone.Do("1 thandi@acme.example");
             Phone.Do("2 field123");
