@@ -27,9 +27,10 @@ namespace TorreNex.Tests
         public CaptureTests()
         {
             home = Path.Combine(Path.GetTempPath(), "torrenex-capture-" + Guid.NewGuid().ToString("N"));
-            // .NET on Linux gives the Personal folder as $HOME/Documents, and only once it exists.
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
+            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
             Phone.Do("gps -26.1458 28.0436");
