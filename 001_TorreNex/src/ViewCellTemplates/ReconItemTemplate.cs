@@ -147,7 +147,7 @@ namespace TorreNex.ViewCellTemplates
                                     {
                                         try
                                         {
-                                            DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
                                         }
                                         catch (Exception exception)
                                         {
@@ -165,7 +165,7 @@ namespace TorreNex.ViewCellTemplates
                                     {
                                         try
                                         {
-                                            DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
                                         }
                                         catch (Exception exception)
                                         {
