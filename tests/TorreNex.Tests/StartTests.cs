@@ -15,19 +15,25 @@ namespace TorreNex.Tests
     /// on the phone stand-in, each test on a fresh phone folder.
     /// </summary>
     [Collection("server")]
-    public class StartTests
+    public class StartTests : IDisposable
     {
         const string Policy = "TorreNex privacy policy";
+        readonly string home;
 
         public StartTests()
         {
-            var home = Path.Combine(Path.GetTempPath(), "torrenex-start-" + Guid.NewGuid().ToString("N"));
+            home = Path.Combine(Path.GetTempPath(), "torrenex-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(home, true);
         }
 
         // Taps the numbered item whose line shows the text, or types into it.
