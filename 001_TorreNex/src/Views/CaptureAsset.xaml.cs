@@ -2,9 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using Acr.UserDialogs;
-using Plugin.Media;
 using Rg.Plugins.Popup.Extensions;
-using TorreNex.Helper;
 using TorreNex.Models;
 using TorreNex.Services;
 using Xamarin.Forms;
@@ -13,16 +11,11 @@ using Xamarin.Forms.Xaml;
 namespace TorreNex.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CaptureAsset : ContentPage
+    public partial class CaptureAsset : CapturePage<AssetUniverse>
     {
         private AssetProject project;
         private AssetElement element;
         private string qrcode;
-        private string picturepath;
-        private bool updating;
-        private ObservableCollection<Retailers> retailers = new ObservableCollection<Retailers>();
-        private ObservableCollection<Regions> regions = new ObservableCollection<Regions>();
-        private ObservableCollection<Stores> stores = new ObservableCollection<Stores>();
         private ObservableCollection<AssetElement> elements = new ObservableCollection<AssetElement>();
 
         public CaptureAsset(AssetProject _project)
@@ -30,16 +23,7 @@ namespace TorreNex.Views
             InitializeComponent();
             project = _project;
             lblProject.Text = project.name;
-            pkrRetailer.ItemsSource = retailers;
-            pkrRegion.ItemsSource = regions;
-            pkrStore.ItemsSource = stores;
-
-            var cache = DBMethods.GetCache();
-            updating = true;
-            pkrRetailer.SelectedItem = SetPickerData.Retailers<AssetUniverse>(retailers, cache.retailerid, project.id);
-            pkrRegion.SelectedItem = SetPickerData.Regions<AssetUniverse>(regions, cache.regionid, project.id, cache.retailerid);
-            pkrStore.SelectedItem = SetPickerData.Stores<AssetUniverse>(stores, cache.retailerid, cache.regionid, cache.storeid, project.id);
-            updating = false;
+            SetPickers(project.id, pkrRetailer, pkrRegion, pkrStore, imgPhoto);
 
             MessagingCenter.Subscribe<SearchPage, AssetElement>(this, "NewSelectedAssetElement", (sender, selected) =>
             {
@@ -49,28 +33,6 @@ namespace TorreNex.Views
                 lblCode.Text = "QR Code: ";
                 codeLayout.IsVisible = element.hasqrcode;
             });
-        }
-
-        private void RetailerChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            if (updating || retailer == null)
-                return;
-            updating = true;
-            SetPickerData.PopulateRegions<AssetUniverse>(regions, retailer.id, project.id);
-            SetPickerData.PopulateStores<AssetUniverse>(stores, retailer.id);
-            updating = false;
-        }
-
-        private void RegionChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            var region = pkrRegion.SelectedItem as Regions;
-            if (updating || region == null)
-                return;
-            updating = true;
-            SetPickerData.Stores<AssetUniverse>(stores, retailer == null ? 0 : retailer.id, region.id, 0, project.id);
-            updating = false;
         }
 
         private async void SelectElement(object sender, EventArgs e)
@@ -86,64 +48,22 @@ namespace TorreNex.Views
 
         private async void ScanCode(object sender, EventArgs e)
         {
-            var scanner = Constants.ZXingScannerPage;
-            bool hasScanned = false;
-            scanner.Title = "Scan QR Code";
-            scanner.OnScanResult += (result) =>
+            await Scan("Scan QR Code", async code =>
             {
-                if (hasScanned)
-                    return;
-                scanner.IsScanning = false;
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    hasScanned = true;
-                    qrcode = result.Text;
-                    lblCode.Text = "QR Code: " + qrcode;
-                    await Navigation.PopAsync(false);
-                });
-            };
-            await Navigation.PushAsync(scanner, false);
-        }
-
-        private async void TakePhoto(object sender, EventArgs e)
-        {
-            await CrossMedia.Current.Initialize();
-            var photo = await CrossMedia.Current.TakePhotoAsync(Constants.StoreCameraMediaOptions);
-            if (photo == null)
-                return;
-            picturepath = await UIHelper.ResizeAndSave(photo);
-            photo.Dispose();
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("The photo could not be saved.", "Alert");
-                return;
-            }
-            imgPhoto.Source = picturepath;
+                qrcode = code;
+                lblCode.Text = "QR Code: " + qrcode;
+                await Navigation.PopAsync(false);
+            });
         }
 
         private async void Capture(object sender, EventArgs e)
         {
             var store = pkrStore.SelectedItem as Stores;
-            if (store == null || store.id <= 0)
-            {
-                UserDialogs.Instance.Alert("Please select a store.", "Alert");
+            if (Missing(store == null || store.id <= 0, "Please select a store.")
+                || Missing(element == null, "Please select an asset.")
+                || Missing(element.hasqrcode && string.IsNullOrEmpty(qrcode), "Please scan the asset's QR code.")
+                || Missing(picturepath == null, "Please take a photo."))
                 return;
-            }
-            if (element == null)
-            {
-                UserDialogs.Instance.Alert("Please select an asset.", "Alert");
-                return;
-            }
-            if (element.hasqrcode && string.IsNullOrEmpty(qrcode))
-            {
-                UserDialogs.Instance.Alert("Please scan the asset's QR code.", "Alert");
-                return;
-            }
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("Please take a photo.", "Alert");
-                return;
-            }
 
             var capture = new AssetCapture
             {
@@ -160,15 +80,8 @@ namespace TorreNex.Views
                 UserDialogs.Instance.Alert("This asset has already been captured.", "Duplicate");
                 return;
             }
-            try
-            {
-                DBMethods.InsertCapture(capture, false);
-            }
-            catch (Exception x)
-            {
-                UserDialogs.Instance.Alert(x.Message, "Alert");
+            if (!Inserted(capture))
                 return;
-            }
             await UserDialogs.Instance.AlertAsync("The asset has been captured.", "Captured", "OK");
             await Navigation.PopAsync(false);
         }

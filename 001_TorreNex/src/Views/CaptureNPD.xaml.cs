@@ -3,9 +3,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using Acr.UserDialogs;
-using Plugin.Media;
 using Rg.Plugins.Popup.Extensions;
-using TorreNex.Helper;
 using TorreNex.Models;
 using TorreNex.Services;
 using TorreNex.Views.PopUpPage;
@@ -15,15 +13,10 @@ using Xamarin.Forms.Xaml;
 namespace TorreNex.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CaptureNPD : ContentPage
+    public partial class CaptureNPD : CapturePage<NPDUniverse>
     {
         private NPDProject project;
         private SKUElement element;
-        private string picturepath;
-        private bool updating;
-        private ObservableCollection<Retailers> retailers = new ObservableCollection<Retailers>();
-        private ObservableCollection<Regions> regions = new ObservableCollection<Regions>();
-        private ObservableCollection<Stores> stores = new ObservableCollection<Stores>();
         private ObservableCollection<SKUElement> elements = new ObservableCollection<SKUElement>();
 
         /// <summary>
@@ -35,19 +28,11 @@ namespace TorreNex.Views
             InitializeComponent();
             project = _project;
             lblProject.Text = project.name;
-            pkrRetailer.ItemsSource = retailers;
-            pkrRegion.ItemsSource = regions;
-            pkrStore.ItemsSource = stores;
             ScanResult.Instance.Barcode = null;
             ScanResult.Instance.Name = null;
             ScanResult.Instance.recsellingprice = 0;
 
-            var cache = DBMethods.GetCache();
-            updating = true;
-            pkrRetailer.SelectedItem = SetPickerData.Retailers<NPDUniverse>(retailers, cache.retailerid, project.id);
-            pkrRegion.SelectedItem = SetPickerData.Regions<NPDUniverse>(regions, cache.regionid, project.id, cache.retailerid);
-            pkrStore.SelectedItem = SetPickerData.Stores<NPDUniverse>(stores, cache.retailerid, cache.regionid, cache.storeid, project.id);
-            updating = false;
+            SetPickers(project.id, pkrRetailer, pkrRegion, pkrStore, imgPhoto);
 
             MessagingCenter.Subscribe<SearchPage, SKUElement>(this, "NewSelectedSKUElement", (sender, selected) =>
             {
@@ -88,28 +73,6 @@ namespace TorreNex.Views
             lblPrice.Text = string.Format(CultureInfo.InvariantCulture, "Price: R{0:0.00}", ScanResult.Instance.recsellingprice);
         }
 
-        private void RetailerChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            if (updating || retailer == null)
-                return;
-            updating = true;
-            SetPickerData.PopulateRegions<NPDUniverse>(regions, retailer.id, project.id);
-            SetPickerData.PopulateStores<NPDUniverse>(stores, retailer.id);
-            updating = false;
-        }
-
-        private void RegionChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            var region = pkrRegion.SelectedItem as Regions;
-            if (updating || region == null)
-                return;
-            updating = true;
-            SetPickerData.Stores<NPDUniverse>(stores, retailer == null ? 0 : retailer.id, region.id, 0, project.id);
-            updating = false;
-        }
-
         private async void SearchRetailer(object sender, EventArgs e)
         {
             await Navigation.PushPopupAsync(new RetailerSearchPage(retailers), false);
@@ -130,26 +93,15 @@ namespace TorreNex.Views
 
         private async void ScanCode(object sender, EventArgs e)
         {
-            var scanner = Constants.ZXingScannerPage;
-            bool hasScanned = false;
-            scanner.Title = "Scan Barcode";
-            scanner.OnScanResult += (result) =>
+            await Scan("Scan Barcode", async code =>
             {
-                if (hasScanned)
-                    return;
-                scanner.IsScanning = false;
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    hasScanned = true;
-                    await Navigation.PopAsync(false);
-                    var scanned = DBMethods.GetSKUElements(project.id).Find(s => s.barcode == result.Text);
-                    if (scanned != null)
-                        SetProduct(scanned);
-                    else
-                        UserDialogs.Instance.Alert("The barcode you scanned does not exist for the current project", "Alert");
-                });
-            };
-            await Navigation.PushAsync(scanner, false);
+                await Navigation.PopAsync(false);
+                var scanned = DBMethods.GetSKUElements(project.id).Find(s => s.barcode == code);
+                if (scanned != null)
+                    SetProduct(scanned);
+                else
+                    UserDialogs.Instance.Alert("The barcode you scanned does not exist for the current project", "Alert");
+            });
         }
 
         private async void ChangePrice(object sender, EventArgs e)
@@ -157,40 +109,13 @@ namespace TorreNex.Views
             await Navigation.PushPopupAsync(new ChangePricePopUp(), false);
         }
 
-        private async void TakePhoto(object sender, EventArgs e)
-        {
-            await CrossMedia.Current.Initialize();
-            var photo = await CrossMedia.Current.TakePhotoAsync(Constants.StoreCameraMediaOptions);
-            if (photo == null)
-                return;
-            picturepath = await UIHelper.ResizeAndSave(photo);
-            photo.Dispose();
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("The photo could not be saved.", "Alert");
-                return;
-            }
-            imgPhoto.Source = picturepath;
-        }
-
         private async void Capture(object sender, EventArgs e)
         {
             var store = pkrStore.SelectedItem as Stores;
-            if (store == null || store.id <= 0)
-            {
-                UserDialogs.Instance.Alert("Please select a store.", "Alert");
+            if (Missing(store == null || store.id <= 0, "Please select a store.")
+                || Missing(element == null, "Please select or scan a product.")
+                || Missing(picturepath == null, "Please take a photo."))
                 return;
-            }
-            if (element == null)
-            {
-                UserDialogs.Instance.Alert("Please select or scan a product.", "Alert");
-                return;
-            }
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("Please take a photo.", "Alert");
-                return;
-            }
 
             var capture = new SKUCapture
             {
@@ -207,15 +132,8 @@ namespace TorreNex.Views
                 UserDialogs.Instance.Alert("This product has already been captured in this store.", "Duplicate");
                 return;
             }
-            try
-            {
-                DBMethods.InsertCapture(capture, false);
-            }
-            catch (Exception x)
-            {
-                UserDialogs.Instance.Alert(x.Message, "Alert");
+            if (!Inserted(capture))
                 return;
-            }
             await UserDialogs.Instance.AlertAsync("The product has been captured.", "Captured", "OK");
             await Navigation.PopAsync(false);
         }

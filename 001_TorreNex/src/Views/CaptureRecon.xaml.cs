@@ -3,9 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
-using Plugin.Media;
 using Rg.Plugins.Popup.Extensions;
-using TorreNex.Helper;
 using TorreNex.Models;
 using TorreNex.Services;
 using TorreNex.Views.PopUpPage;
@@ -15,14 +13,9 @@ using Xamarin.Forms.Xaml;
 namespace TorreNex.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CaptureRecon : ContentPage
+    public partial class CaptureRecon : CapturePage<ElementReconUniverse>
     {
         private ElementReconProject project;
-        private string picturepath;
-        private bool updating;
-        private ObservableCollection<Retailers> retailers = new ObservableCollection<Retailers>();
-        private ObservableCollection<Regions> regions = new ObservableCollection<Regions>();
-        private ObservableCollection<Stores> stores = new ObservableCollection<Stores>();
         private ObservableCollection<CampaignCapture> elements = new ObservableCollection<CampaignCapture>();
 
         /// <summary>
@@ -34,78 +27,21 @@ namespace TorreNex.Views
             InitializeComponent();
             project = _project;
             lblProject.Text = project.name;
-            pkrRetailer.ItemsSource = retailers;
-            pkrRegion.ItemsSource = regions;
-            pkrStore.ItemsSource = stores;
             pkrElement.ItemsSource = elements;
 
-            var cache = DBMethods.GetCache();
-            updating = true;
-            pkrRetailer.SelectedItem = SetPickerData.Retailers<ElementReconUniverse>(retailers, cache.retailerid, project.campaignid);
-            pkrRegion.SelectedItem = SetPickerData.Regions<ElementReconUniverse>(regions, cache.regionid, project.campaignid, cache.retailerid);
-            pkrStore.SelectedItem = SetPickerData.Stores<ElementReconUniverse>(stores, cache.retailerid, cache.regionid, cache.storeid, project.campaignid);
-            updating = false;
+            SetPickers(project.campaignid, pkrRetailer, pkrRegion, pkrStore, imgPhoto);
             var selected = SetPickerData.ElementReconElements(elements, project.campaignid, element.campaignelementid);
             pkrElement.SelectedItem = elements.FirstOrDefault(c => c.sqliteid == element.sqliteid) ?? selected;
-        }
-
-        private void RetailerChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            if (updating || retailer == null)
-                return;
-            updating = true;
-            SetPickerData.PopulateRegions<ElementReconUniverse>(regions, retailer.id, project.campaignid);
-            SetPickerData.PopulateStores<ElementReconUniverse>(stores, retailer.id);
-            updating = false;
-        }
-
-        private void RegionChanged(object sender, EventArgs e)
-        {
-            var retailer = pkrRetailer.SelectedItem as Retailers;
-            var region = pkrRegion.SelectedItem as Regions;
-            if (updating || region == null)
-                return;
-            updating = true;
-            SetPickerData.Stores<ElementReconUniverse>(stores, retailer == null ? 0 : retailer.id, region.id, 0, project.campaignid);
-            updating = false;
-        }
-
-        private async void TakePhoto(object sender, EventArgs e)
-        {
-            await CrossMedia.Current.Initialize();
-            var photo = await CrossMedia.Current.TakePhotoAsync(Constants.StoreCameraMediaOptions);
-            if (photo == null)
-                return;
-            picturepath = await UIHelper.ResizeAndSave(photo);
-            photo.Dispose();
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("The photo could not be saved.", "Alert");
-                return;
-            }
-            imgPhoto.Source = picturepath;
         }
 
         private async void Capture(object sender, EventArgs e)
         {
             var store = pkrStore.SelectedItem as Stores;
             var element = pkrElement.SelectedItem as CampaignCapture;
-            if (store == null || store.id <= 0)
-            {
-                UserDialogs.Instance.Alert("Please select a store.", "Alert");
+            if (Missing(store == null || store.id <= 0, "Please select a store.")
+                || Missing(element == null, "Please select an element.")
+                || Missing(picturepath == null, "Please take a photo."))
                 return;
-            }
-            if (element == null)
-            {
-                UserDialogs.Instance.Alert("Please select an element.", "Alert");
-                return;
-            }
-            if (picturepath == null)
-            {
-                UserDialogs.Instance.Alert("Please take a photo.", "Alert");
-                return;
-            }
 
             var capture = new ElementReconCapture
             {
@@ -117,15 +53,8 @@ namespace TorreNex.Views
                 picture = Path.GetFileName(picturepath),
                 picturepath = picturepath
             };
-            try
-            {
-                DBMethods.InsertCapture(capture, false);
-            }
-            catch (Exception x)
-            {
-                UserDialogs.Instance.Alert(x.Message, "Alert");
+            if (!Inserted(capture))
                 return;
-            }
             await Navigation.PushPopupAsync(new ReconCaptured(), false);
         }
     }
