@@ -144,8 +144,7 @@ namespace TorreNex.Tests
             Assert.Contains("Cola Zero 500ml", screen);
             Assert.Contains("Price: R12.99", screen);
             Do("(Change Price)");
-            foreach (string typed in new[] { "1", "14", "149", "1499" })
-                Do("Price:", typed);
+            Do("Price:", "1499");
             Assert.Contains("Price: R14.99", Do("(OK)"));
             TakePhoto();
             Assert.Contains("The product has been captured.", Do("(Capture)"));

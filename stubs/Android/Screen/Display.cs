@@ -565,7 +565,11 @@ namespace Android.Screen
                 case Entry entry:
                     if (argument == null)
                         return;
-                    entry.Text = argument;
+                    // Typed as a keyboard types: the old text is cleared, then a key at a time.
+                    if (!string.IsNullOrEmpty(entry.Text))
+                        entry.Text = "";
+                    foreach (char key in argument)
+                        entry.Text += key;
                     entry.SendCompleted();
                     break;
                 case Editor editor:
