@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Screen;
 using Plugin.Connectivity;
@@ -11,6 +10,7 @@ using TorreNex.Models;
 using TorreNex.Services;
 using TorreNex.Services.RestResponse;
 using Xunit;
+using static TorreNex.Tests.TestPhone;
 
 namespace TorreNex.Tests
 {
@@ -26,11 +26,7 @@ namespace TorreNex.Tests
 
         public CaptureTests()
         {
-            home = Path.Combine(Path.GetTempPath(), "torrenex-capture-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
+            home = TestPhone.NewFolder("capture");
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
             Phone.Do("gps -26.1458 28.0436");
@@ -43,15 +39,6 @@ namespace TorreNex.Tests
         public void Dispose()
         {
             Directory.Delete(home, true);
-        }
-
-        // Taps the numbered item whose line shows the text, or types into it.
-        static string Do(string text, string typed = null)
-        {
-            string screen = Phone.Text;
-            Match item = Regex.Match(screen, @"\[(\d+)\] [^\[\n]*?" + Regex.Escape(text));
-            Assert.True(item.Success, "No item \"" + text + "\" on the screen:\n" + screen);
-            return Phone.Do(item.Groups[1].Value + (typed == null ? "" : " " + typed));
         }
 
         static string OpenList(string tile)

@@ -24,14 +24,9 @@ namespace TorreNex.Tests
             return true;
         });
 
-        readonly string home = Path.Combine(Path.GetTempPath(), "torrenex-phone-" + Guid.NewGuid().ToString("N"));
-
         public ClientSyncTests()
         {
-            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
+            TestPhone.NewFolder("sync");
             _ = started.Value;
             SqliteDB.CreateDBIfNotExists();
         }

@@ -15,14 +15,10 @@ namespace TorreNex.Tests
     [Collection("server")]
     public class ListTests
     {
-        readonly string home = Path.Combine(Path.GetTempPath(), "torrenex-lists-" + Guid.NewGuid().ToString("N"));
+        readonly string home = TestPhone.NewFolder("lists");
 
         public ListTests()
         {
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
             Phone.Do("1 thandi@acme.example");
             Phone.Do("2 field123");

@@ -13,13 +13,10 @@ namespace TorreNex.Tests
     /// </summary>
     public class PhotoTests
     {
-        readonly string home = Path.Combine(Path.GetTempPath(), "torrenex-phone-" + Guid.NewGuid().ToString("N"));
+        readonly string home = TestPhone.NewFolder("photo");
 
         public PhotoTests()
         {
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             Android.Screen.Phone.Start(typeof(TorreNex.Droid.MainActivity));
         }
 

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Android.Screen;
 using Plugin.Connectivity;
 using TorreNex.Models;
 using TorreNex.Services;
 using Xunit;
+using static TorreNex.Tests.TestPhone;
 
 namespace TorreNex.Tests
 {
@@ -22,11 +22,7 @@ namespace TorreNex.Tests
 
         public StartTests()
         {
-            home = Path.Combine(Path.GetTempPath(), "torrenex-start-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            // On Linux .NET maps SpecialFolder.Personal to XDG_DOCUMENTS_DIR (default $HOME/Documents).
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
+            home = TestPhone.NewFolder("start");
             CrossConnectivity.Current.IsConnected = true;
             Phone.Start(typeof(TorreNex.Droid.MainActivity));
         }
@@ -34,15 +30,6 @@ namespace TorreNex.Tests
         public void Dispose()
         {
             Directory.Delete(home, true);
-        }
-
-        // Taps the numbered item whose line shows the text, or types into it.
-        static string Do(string text, string typed = null)
-        {
-            string screen = Phone.Text;
-            Match item = Regex.Match(screen, @"\[(\d+)\] [^\[\n]*?" + Regex.Escape(text));
-            Assert.True(item.Success, "No item \"" + text + "\" on the screen:\n" + screen);
-            return Phone.Do(item.Groups[1].Value + (typed == null ? "" : " " + typed));
         }
 
         static string LogIn(string email, string password)
