@@ -159,6 +159,8 @@ namespace Server
             var linked = Companies(user, false);
             var approved = Companies(user, true);
             rows["Company"] = rows["Company"].Where(c => linked.Contains(Int(c["id"]))).ToList();
+            // The user's links to those companies come with them; the phone's CompanyUser has no userid column.
+            rows["CompanyUser"] = CompanyUsersOf(user).Select(cu => { cu.AsObject().Remove("userid"); return cu.AsObject(); }).ToList();
             foreach (var (project, children) in Projects)
             {
                 rows[project] = rows[project].Where(p => approved.Contains(Int(p["companyid"]))).ToList();

@@ -108,10 +108,15 @@ namespace TorreNex.Tests
             Assert.Contains("== Capture Campaign ==", screen);
             Assert.Contains("(Select Element)", screen);
 
+            // The confirm page shows the region of the store chosen here, not of the closest one.
+            Do("Region:", "2");
+            Do("Store:", "1");
             Do("(Select Element)");
             Do("Shelf Wobbler");
             TakePhoto();
-            Do("(Next)");
+            screen = Do("(Next)");
+            Assert.Contains("Pretoria", screen);
+            Assert.Contains("FreshMart Menlyn", screen);
             Do("(Confirm)");
             screen = Do("(Done)");
             Assert.Contains("Summer Cola Campaign", screen);

@@ -126,6 +126,8 @@ namespace TorreNex.Tests
             Assert.Contains("You are registered with Acme Beverages", Do("(Register)"));
             Assert.Contains("== Login ==", Phone.Do("1"));
 
+            // The policy file comes down with the login's sync too, not only from a policy link.
+            File.Delete(Path.Combine(home, "privacy-policy.txt"));
             // The new user awaits the company's approval, so no projects come down.
             AssertCounts(LogIn(email, "secret1"), 0);
             string screen = Do("(Registered Companies)");
@@ -145,6 +147,15 @@ namespace TorreNex.Tests
             Assert.Contains("You are already registered with Bright Foods", Do("(Add Company)"));
             Phone.Do("1");
             Do("(Cancel)");
+            Do("(Cancel)");
+
+            // The added company's link to the user comes down with the next sync.
+            Do("(Refresh)");
+            screen = Do("Trade Campaigns");
+            Assert.Contains("Bright Foods | 0", screen);
+            Assert.DoesNotContain("could not be found", screen);
+            Phone.Do("back");
+            Assert.Contains("Bright Foods | Active | In Progress", Do("(Registered Companies)"));
             Do("(Cancel)");
 
             Do("Log Out");

@@ -95,6 +95,8 @@ namespace TorreNex.Services
                     }
                 }).ConfigureAwait(false);
 
+                // The policy that came down is also kept in the file RegisteredCompanies reads.
+                FileIO.WritePolicy("privacy-policy", DBMethods.GetPrivacyPolicy());
                 Runtime.SyncDownBusy = false;
                 return success;
             }

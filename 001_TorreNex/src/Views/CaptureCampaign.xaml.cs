@@ -98,6 +98,8 @@ namespace TorreNex.Views
                 return;
             }
 
+            // The confirm page reads the region from the cache, so the cache holds the store chosen here.
+            DBMethods.SetCache(new CacheModel { regionid = store.regionid, retailerid = store.retailerid, storeid = store.id });
             var confirm = new ConfirmCampaign(element, capture, store, pkrRetailer.SelectedItem as Retailers);
             await Navigation.PushAsync(confirm, false);
         }
