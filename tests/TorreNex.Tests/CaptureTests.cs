@@ -170,6 +170,41 @@ namespace TorreNex.Tests
         }
 
         [Fact]
+        public void EditAsset_CancelKeepsTheCapture_SaveShowsAndUploadsTheChange()
+        {
+            OpenList("Asset Tracking");
+            Do("Capture");
+            Do("(Select Asset)");
+            Do("Branded Fridge");
+            Scan("(Scan QR Code)", "FR-" + code);
+            TakePhoto();
+            Do("(Capture)");
+            Phone.Do("1");
+            Phone.Do("back");
+            RefreshUploads<AssetCapture>(1, "AssetCapture");
+
+            OpenList("Asset Tracking");
+            Do("Edit");
+            Do("(Edit Asset)");
+            Do("Name:", "Junk");
+            Assert.Contains("Branded Fridge | Barcode:FR-" + code, Do("(Cancel)"));
+            Do("(Edit Asset)");
+            Do("Name:", "Branded Fridge Left");
+            Do("QR Code:", "FL-" + code);
+            Assert.Contains("Branded Fridge Left | Barcode:FL-" + code, Do("(Save)"));
+            Phone.Do("back");
+            Assert.Contains("Branded Fridge Left | QRCode : FL-" + code, Do("View"));
+
+            Phone.Do("back");
+            Phone.Do("back");
+            Do("(Refresh)");
+            var capture = DBMethods.SelectAll<AssetCapture>().Single();
+            Assert.Equal(SyncResultCode.Synced, capture.status);
+            var state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerFixture.DataFolder, "state.json")));
+            Assert.Contains(state["captures"]["AssetCapture"].AsArray(), r => (string)r["name"] == "Branded Fridge Left" && (string)r["qrcode"] == "FL-" + code);
+        }
+
+        [Fact]
         public void CaptureRecon_ScannedPlacement_ReconCapturedDoneReturnsToList_RefreshUploads()
         {
             // The placement the recon finds: a floor stand captured in the recon's campaign.

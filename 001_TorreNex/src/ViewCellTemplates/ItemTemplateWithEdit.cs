@@ -7,8 +7,8 @@ using TorreNex.Views;
 namespace TorreNex.ViewCellTemplates
 {
     /// <summary>
-    /// List cell for an asset project: shows name, start date and category, with Capture and View
-    /// taps that act only while ListItems._selectedItem is "Assets".
+    /// List cell for an asset project: shows name, start date and category, with Capture, View and
+    /// Edit taps that act only while ListItems._selectedItem is "Assets".
     /// </summary>
     public class ItemTemplateWithEdit : ViewCell
     {
@@ -48,14 +48,12 @@ namespace TorreNex.ViewCellTemplates
                 {
                     // The cache is refreshed for this project before the capture page is built, so
                     // that page loads current AssetUniverse data.
-                    DBMethods.RefreshCache(typeof(Models.AssetUniverse), _project.id);
+                    await DBMethods.RefreshCache(typeof(Models.AssetUniverse), _project.id);
                     await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(_project.id)), false);
                 }
 		
 			});
 
-            // The Edit command and label are built but never attached to the layout, so this cell
-            // offers no edit action.
             var editCommand = new TapGestureRecognizer();
             editCommand.Command = new Command(() =>
             {
@@ -137,6 +135,7 @@ namespace TorreNex.ViewCellTemplates
             bufferLayout.GestureRecognizers.Add(emptyCommand);
             view.GestureRecognizers.Add(viewCommand);
             capture.GestureRecognizers.Add(captureCommand);
+            edit.GestureRecognizers.Add(editCommand);
 
             detailLayout.Children.Add(date);
             detailLayout.Children.Add(category);
@@ -147,6 +146,7 @@ namespace TorreNex.ViewCellTemplates
 
             buttonLayout.Children.Add(capture);
             buttonLayout.Children.Add(view);
+            buttonLayout.Children.Add(edit);
 
             mainLayout.Children.Add(infoLayout);
             mainLayout.Children.Add(buttonLayout);

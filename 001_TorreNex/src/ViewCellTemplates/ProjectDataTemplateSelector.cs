@@ -6,7 +6,8 @@ using TorreNex.Models;
 namespace TorreNex.ViewCellTemplates
 {
     /// <summary>
-    /// Chooses the recon layout for survey items and the standard layout for everything else.
+    /// Chooses the recon layout for survey items, the layout with Edit for asset projects and the
+    /// standard layout for everything else.
     /// </summary>
     public class ProjectDataTemplateSelector : DataTemplateSelector
     {
@@ -14,12 +15,16 @@ namespace TorreNex.ViewCellTemplates
 
         public DataTemplate ValidReconTemplate { get; set; }
 
+        public DataTemplate ValidAssetTemplate { get; set; }
+
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             // This is true only when item is an ElementReconProject; otherwise the cast yields
             // null and the standard template is used.
             if (item.Equals(item as ElementReconProject))
                 return ValidReconTemplate;
+            if (item is AssetProject)
+                return ValidAssetTemplate;
 
             return ValidStandardTemplate;
         }
