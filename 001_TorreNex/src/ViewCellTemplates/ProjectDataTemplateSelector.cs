@@ -20,7 +20,7 @@ namespace TorreNex.ViewCellTemplates
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             // This is true only when item is an ElementReconProject; otherwise the cast yields
-            // null and the standard template is used.
+            // null and the asset check below decides.
             if (item.Equals(item as ElementReconProject))
                 return ValidReconTemplate;
             if (item is AssetProject)
