@@ -23,6 +23,7 @@ namespace TorreNex
         protected override void OnStart()
         {
             LocationTimer.Instance.StartTimer();
+            SyncTimer.Instance.StartTimer();
             // A stored active user goes straight through sync to the main page.
             MessagingCenter.Send(DBMethods.GetUser(), "TRYLOGIN");
         }

@@ -106,6 +106,30 @@ namespace TorreNex.Tests
         }
 
         [Fact]
+        public void SyncTimer_AfterAnAddedCompany_PromptsCountsADelayAndUpdatesBackToMain()
+        {
+            // A new user, so the seed users' companies stay as the other tests expect them.
+            string email = "timer" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@acme.example";
+            Assert.True(Services.Client.GetClient.Register_User(new NewUser { name = "Lerato", surname = "Mokoena", email = email, password = "pass123", registrationverificationcode = "ACME2024" }).Result.success);
+            LogIn(email, "pass123");
+            Do("(Registered Companies)");
+            Do("(Register on a new company)");
+            Do("Company Registration Code:", "COBALT2024");
+            Assert.Contains("Company Cobalt Snacks added", Do("(Add Company)"));
+            Phone.Do("1");
+            Do("(Cancel)");
+            Do("Trade Campaigns");
+            Do("Acme Beverages");
+
+            // The timer checks every 30 seconds.
+            Phone.WaitFor("(5 delay(s) remaining.)", 65);
+            Assert.Contains("== Acme Beverages ==", Do("(Not Now)"));
+            Phone.WaitFor("(4 delay(s) remaining.)", 65);
+            Assert.Contains("== TorreNex ==", Do("(Update)"));
+            Assert.Contains("Cobalt Snacks | 0", Do("Trade Campaigns"));
+        }
+
+        [Fact]
         public void Register_AddCompany_ResetPassword()
         {
             string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@acme.example";

@@ -1,3 +1,9 @@
+using System;
+using System.Linq;
+using Plugin.Connectivity;
+using TorreNex.Helper;
+using Xamarin.Forms;
+
 namespace TorreNex.Services
 {
     public class SyncTimer
@@ -46,5 +52,52 @@ namespace TorreNex.Services
         }
 
         private bool _timerActive = false;
+
+        // Set while a check runs, so a prompt left unanswered is not shown again over itself.
+        private bool _checking = false;
+
+        public void StartTimer()
+        {
+            TimerActive = true;
+            Device.StartTimer(TimeSpan.FromSeconds(30), TimerFunc);
+        }
+
+        public void StopTimer()
+        {
+            TimerActive = false;
+        }
+
+        /// <summary>
+        /// Checks for new data only while a user is logged in (Main is on the stack), online, and
+        /// no other check or sync runs.
+        /// </summary>
+        private bool TimerFunc()
+        {
+            if (TimerActive && !_checking && !Runtime.SyncUpBusy && !Runtime.SyncDownBusy && CrossConnectivity.Current.IsConnected
+                && App.nav.NavigationStack.OfType<Views.Main>().Any())
+            {
+                Check();
+            }
+
+            return TimerActive;
+        }
+
+        /// <summary>
+        /// After a download the user is taken back to Main, whose counts are taken again.
+        /// </summary>
+        private async void Check()
+        {
+            _checking = true;
+            if (await SyncData.SyncCheck())
+            {
+                Views.Main main = App.nav.NavigationStack.OfType<Views.Main>().First();
+                while (App.nav.NavigationStack.Last() != main)
+                {
+                    await App.nav.PopAsync(false);
+                }
+                ((ViewModels.Main)main.BindingContext).UpdateProjectCounts();
+            }
+            _checking = false;
+        }
     }
 }
