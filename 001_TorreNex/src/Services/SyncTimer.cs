@@ -83,7 +83,8 @@ namespace TorreNex.Services
         }
 
         /// <summary>
-        /// After a download the user is taken back to Main, whose counts are taken again.
+        /// After a download the user is taken back to Main, whose counts are taken again: by its
+        /// OnAppearing when pages are popped, here when Main is showing already.
         /// </summary>
         private async void Check()
         {
@@ -91,11 +92,14 @@ namespace TorreNex.Services
             if (await SyncData.SyncCheck())
             {
                 Views.Main main = App.nav.NavigationStack.OfType<Views.Main>().First();
+                if (App.nav.NavigationStack.Last() == main)
+                {
+                    ((ViewModels.Main)main.BindingContext).UpdateProjectCounts();
+                }
                 while (App.nav.NavigationStack.Last() != main)
                 {
                     await App.nav.PopAsync(false);
                 }
-                ((ViewModels.Main)main.BindingContext).UpdateProjectCounts();
             }
             _checking = false;
         }
