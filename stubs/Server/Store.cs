@@ -107,14 +107,23 @@ namespace Server
             return true;
         }
 
-        // Stores one uploaded capture; the same capture (same sqliteid and fields) sent again by this user is a duplicate.
+        // Stores one uploaded capture. The user's capture with the same sqliteid and photo sent again is
+        // a duplicate when nothing changed, else an edit that updates the stored one and keeps its picture.
         public int PutCapture(string kind, JsonObject user, JsonObject capture)
         {
             var rows = (state["captures"][kind] ??= new JsonArray()).AsArray();
             var row = Copy(capture);
             row.Remove("status");
-            if (rows.Any(r => Int(r["userid"]) == Int(user["id"]) && row.All(c => JsonNode.DeepEquals(c.Value, r[c.Key]))))
+            var stored = rows.Select(r => r.AsObject()).LastOrDefault(r => Int(r["userid"]) == Int(user["id"])
+                && Int(r["sqliteid"]) == Int(row["sqliteid"]) && Text(r["picture"]) == Text(row["picture"]));
+            if (stored != null && row.All(c => JsonNode.DeepEquals(c.Value, stored[c.Key])))
                 return 2;
+            if (stored != null)
+            {
+                foreach (var c in row)
+                    stored[c.Key] = c.Value?.DeepClone();
+                return 1;
+            }
             row["id"] = NextId(rows);
             row["userid"] = Int(user["id"]);
             rows.Add(row);

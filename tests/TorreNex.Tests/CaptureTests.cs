@@ -202,6 +202,10 @@ namespace TorreNex.Tests
             Assert.Equal(SyncResultCode.Synced, capture.status);
             var state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerFixture.DataFolder, "state.json")));
             Assert.Contains(state["captures"]["AssetCapture"].AsArray(), r => (string)r["name"] == "Branded Fridge Left" && (string)r["qrcode"] == "FL-" + code);
+            // The server keeps the edited capture's picture, which View fetches by the new code.
+            OpenList("Asset Tracking");
+            Do("View");
+            Assert.Contains("== Captured Picture ==", Do("Branded Fridge Left"));
         }
 
         [Fact]
