@@ -108,7 +108,7 @@ namespace Server
         }
 
         // Stores one uploaded capture. The user's capture with the same sqliteid and photo sent again is
-        // a duplicate when nothing changed, else an edit that updates the stored one and keeps its picture.
+        // Synced: unchanged it is stored already, else an edit that updates the stored one and keeps its picture.
         public int PutCapture(string kind, JsonObject user, JsonObject capture)
         {
             var rows = (state["captures"][kind] ??= new JsonArray()).AsArray();
@@ -116,8 +116,6 @@ namespace Server
             row.Remove("status");
             var stored = rows.Select(r => r.AsObject()).LastOrDefault(r => Int(r["userid"]) == Int(user["id"])
                 && Int(r["sqliteid"]) == Int(row["sqliteid"]) && Text(r["picture"]) == Text(row["picture"]));
-            if (stored != null && row.All(c => JsonNode.DeepEquals(c.Value, stored[c.Key])))
-                return 2;
             if (stored != null)
             {
                 foreach (var c in row)

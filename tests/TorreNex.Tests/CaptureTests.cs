@@ -206,6 +206,21 @@ namespace TorreNex.Tests
             OpenList("Asset Tracking");
             Do("View");
             Assert.Contains("== Captured Picture ==", Do("Branded Fridge Left"));
+
+            // Saved again unchanged, the re-sent capture is stored already: Synced, still one row, and Log Out goes on.
+            Phone.Do("back");
+            Phone.Do("back");
+            Do("Edit");
+            Do("(Edit Asset)");
+            Do("(Save)");
+            Phone.Do("back");
+            Phone.Do("back");
+            Do("(Refresh)");
+            Assert.Equal(SyncResultCode.Synced, DBMethods.SelectAll<AssetCapture>().Single().status);
+            state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerFixture.DataFolder, "state.json")));
+            Assert.Single(state["captures"]["AssetCapture"].AsArray(), r => (string)r["qrcode"] == "FL-" + code);
+            Do("Log Out");
+            Assert.Contains("== Login ==", Do("(Yes)"));
         }
 
         [Fact]

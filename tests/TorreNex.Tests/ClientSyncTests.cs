@@ -93,18 +93,6 @@ namespace TorreNex.Tests
         }
 
         [Fact]
-        public async Task PutElements_AnswersARepeatAsDuplicate()
-        {
-            await LogIn("thandi@acme.example", "field123");
-            var captures = new List<AssetCapture> { Capture(new byte[] { 1 }) };
-
-            Assert.Equal(SyncResultCode.Synced, (await GetClient.Put_Elements(captures)).Single().syncresultcode);
-            var again = (await GetClient.Put_Elements(captures)).Single();
-            Assert.Equal(captures[0].sqliteid, again.sqliteid);
-            Assert.Equal(SyncResultCode.Duplicate, again.syncresultcode);
-        }
-
-        [Fact]
         public async Task SyncDown_FillsTheTablesWithTheUsersCompanies()
         {
             await LogIn("thandi@acme.example", "field123");
