@@ -22,6 +22,14 @@ namespace Android.Graphics
             return new Bitmap(src.bitmap.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? SKFilterQuality.Low : SKFilterQuality.None));
         }
 
+        /// <summary>
+        /// Frees the pixels; the bitmap can't be used after.
+        /// </summary>
+        public void Recycle()
+        {
+            bitmap.Dispose();
+        }
+
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             using (SKData data = bitmap.Encode(format.Format, quality))

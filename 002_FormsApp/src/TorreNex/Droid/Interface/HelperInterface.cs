@@ -171,6 +171,8 @@ namespace TorreNex.Droid.Interface
             using (MemoryStream ms = new MemoryStream())
             {
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 75, ms);
+                originalImage.Recycle();
+                resizedImage.Recycle();
                 return ms.ToArray();
             }
         }
