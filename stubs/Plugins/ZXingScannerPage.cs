@@ -1,5 +1,6 @@
 // Stand-in for ZXing.Net.Mobile(.Forms): a scanner page that takes the code typed on the screen.
 using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
 using ZXing;
 using ZXing.Mobile;
@@ -8,6 +9,7 @@ namespace ZXing.Mobile
 {
     public class MobileBarcodeScanningOptions
     {
+        public List<BarcodeFormat> PossibleFormats { get; set; }
     }
 }
 

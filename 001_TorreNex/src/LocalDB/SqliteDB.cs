@@ -52,11 +52,12 @@ namespace TorreNex.LocalDB
             if (!DBExists())
             {
                 var helper = DependencyService.Get<IHelper>();
-                var connection = new SQLiteConnection(helper.FilePath(DBFile), true);
-
-                CreateMetaTables();
-                CreateUpstreamTables();
-                CreateDownstreamTables();
+                using (var connection = new SQLiteConnection(helper.FilePath(DBFile), true))
+                {
+                    CreateMetaTables();
+                    CreateUpstreamTables();
+                    CreateDownstreamTables();
+                }
             }
         }
 

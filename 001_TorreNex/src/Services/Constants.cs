@@ -111,8 +111,6 @@ namespace TorreNex.Services
             {
                 // Initialize ZXing scanner
                 var options = new ZXing.Mobile.MobileBarcodeScanningOptions();
-                // The format list is built but never set on options, so the scanner keeps its
-                // default formats.
                 var formats = new List<BarcodeFormat>();
                 formats.Add(BarcodeFormat.All_1D);
                 formats.Add(BarcodeFormat.QR_CODE);
@@ -125,6 +123,7 @@ namespace TorreNex.Services
                 formats.Add(BarcodeFormat.PDF_417); 
                 formats.Add(BarcodeFormat.PLESSEY);
                 formats.Add(BarcodeFormat.MAXICODE);
+                options.PossibleFormats = formats;
                 ZXingScannerPage ZxingPage = new ZXingScannerPage(options);
 
                 return ZxingPage;

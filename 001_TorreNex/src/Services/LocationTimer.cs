@@ -46,11 +46,16 @@ namespace TorreNex.Services
 
         private bool _timerActive = false;
 
+        // Counts the starts; a timer from an earlier start ends at its next tick, so a start while
+        // one runs, or a stop and a start within one interval, leaves one timer running.
+        private int _starts = 0;
+
         public void StartTimer()
         {
             TimerActive = true;
+            int start = ++_starts;
             // The first refresh comes only after 30 seconds, not at start.
-            Device.StartTimer(TimeSpan.FromSeconds(30), TimerFunc);
+            Device.StartTimer(TimeSpan.FromSeconds(30), () => start == _starts && TimerFunc());
         }
 
         public void StopTimer()

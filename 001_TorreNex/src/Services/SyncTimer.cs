@@ -53,13 +53,18 @@ namespace TorreNex.Services
 
         private bool _timerActive = false;
 
+        // Counts the starts; a timer from an earlier start ends at its next tick, so a start while
+        // one runs, or a stop and a start within one interval, leaves one timer running.
+        private int _starts = 0;
+
         // Set while a check runs, so a prompt left unanswered is not shown again over itself.
         private bool _checking = false;
 
         public void StartTimer()
         {
             TimerActive = true;
-            Device.StartTimer(TimeSpan.FromSeconds(30), TimerFunc);
+            int start = ++_starts;
+            Device.StartTimer(TimeSpan.FromSeconds(30), () => start == _starts && TimerFunc());
         }
 
         public void StopTimer()

@@ -56,7 +56,8 @@ namespace TorreNex.ViewModels
                 _retailer = DBMethods.GetRetailerByPk(_store.retailerid);
                 _region = DBMethods.GetRegionByPk(_store.regionid);
                 // Stores, retailers and regions are deduplicated by name, so records sharing a
-                // name appear once, as the first one met. Assets are deduplicated by
+                // name appear once, as the first one met; the store filter matches by name, so it
+                // keeps the captures of every store of that name. Assets are deduplicated by
                 // assetelementid instead.
                 if (this.StoresCollection.Find(e => e.name == _store.name) == null)
                     this.StoresCollection.Add(_store);
@@ -150,7 +151,7 @@ namespace TorreNex.ViewModels
             set
             {
                 buffer = value;
-                this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Buf"));
+                this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Buff"));
             }
         }
         public Categories Category { get { return _category; } set { _category = value; this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Category")); } }
@@ -185,7 +186,7 @@ namespace TorreNex.ViewModels
                     if (this.SelectedRegion != null)
                         elements = elements.FindAll(e => e.region.id == this.SelectedRegion.id);
                     if (this.SelectedStore != null)
-                        elements = elements.FindAll(e => e.capturedAsset.storeid == this.SelectedStore.id);
+                        elements = elements.FindAll(e => e.store.name == this.SelectedStore.name);
                     // With nothing selected, Wrapper is left as it is.
                     if (this.SelectedAsset != null ||
                         this.SelectedRetailer != null ||

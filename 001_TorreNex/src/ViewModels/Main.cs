@@ -84,7 +84,8 @@ namespace TorreNex.ViewModels
                         // Waits at most 15000 ms (15 s) for a location refresh before the popup
                         // opens. Both branches open the same popup, so the outcome does not change
                         // navigation.
-                        if (await Task.WhenAny(TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation())
+                        var location = TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation();
+                        if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                         {
                             await Navigation.PushPopupAsync(new TorreNex.Views.PopUpPage.ShowCompanies("Campaigns"));
                         }
@@ -120,7 +121,8 @@ namespace TorreNex.ViewModels
                     {
                         // Same 15 s cap on the location wait as for campaigns. Both branches open
                         // the Recon popup.
-                        if (await Task.WhenAny(TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation())
+                        var location = TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation();
+                        if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                         {
                             await Navigation.PushPopupAsync(new TorreNex.Views.PopUpPage.ShowCompanies("Recon"));
                         }
@@ -155,7 +157,8 @@ namespace TorreNex.ViewModels
                     using (UserDialogs.Instance.Loading("Loading Companies...", null, null, true))
                     {
                         // Same 15 s cap. Both branches open the New Products popup.
-                        if (await Task.WhenAny(TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation())
+                        var location = TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation();
+                        if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                         {
                             await Navigation.PushPopupAsync(new TorreNex.Views.PopUpPage.ShowCompanies("New Products"));
                         }
@@ -190,7 +193,8 @@ namespace TorreNex.ViewModels
                     using (UserDialogs.Instance.Loading("Loading Companies...", null, null, true))
                     {
                         // Same 15 s cap. Both branches open the Assets popup.
-                        if (await Task.WhenAny(TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation())
+                        var location = TorreNex.Services.GPSLocation.Instance.RefreshCurrentLocation();
+                        if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                         {
                             await Navigation.PushPopupAsync(new TorreNex.Views.PopUpPage.ShowCompanies("Assets"));
                         }

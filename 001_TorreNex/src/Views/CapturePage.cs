@@ -83,9 +83,9 @@ namespace TorreNex.Views
                 if (hasScanned)
                     return;
                 scanner.IsScanning = false;
+                hasScanned = true;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    hasScanned = true;
                     await scanned(result.Text);
                 });
             };

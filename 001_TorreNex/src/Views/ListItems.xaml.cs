@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 
 using TorreNex.Models;
@@ -117,9 +118,19 @@ namespace TorreNex.Views
             }
             catch (Exception ex)
             {
-                // Failures are swallowed and the list keeps its previous items.
-                var message = ex.Message;
+                // Failures are shown and the list keeps its previous items.
+                UserDialogs.Instance.Alert(ex.Message, "Alert");
             }
+        }
+
+        /// <summary>
+        /// A popped page stops taking the invalid-barcode message; one still on the stack keeps it.
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            if (!Navigation.NavigationStack.Contains(this))
+                MessagingCenter.Unsubscribe<ReconItemTemplate>(this, "InvalidBarcode");
         }
 
         /// <summary>

@@ -124,7 +124,7 @@ namespace TorreNex.Views.PopUpPage
                 // Deleting shifts right: the last rand digit becomes the first cent digit. Short
                 // rands are padded with "0" first so they keep at least one digit. E.g. rands "1",
                 // cents "25" gives "0" and "12".
-                if(tempRands.Length <= 2)
+                if(tempRands.Length < 2)
                 {
                     tempRands = "0" + tempRands;
                 }
