@@ -96,6 +96,20 @@ namespace TorreNex.Tests
         {
             await LogIn("thandi@acme.example", "field123");
 
+            // Nothing comes down while the captures can't be counted, and a download that can't be
+            // applied whole is rolled back: here an older database lacking a table.
+            using (var conn = SqliteDB.UserDBConnection)
+                conn.DropTable<PictureCaptures>();
+            Assert.False(await SyncData.SyncDown());
+            using (var conn = SqliteDB.UserDBConnection)
+            {
+                conn.CreateTable<PictureCaptures>();
+                conn.DropTable<Lookups>();
+            }
+            Assert.False(await SyncData.SyncDown());
+            Assert.Empty(DBMethods.SelectAll<CampaignProject>());
+            DBMethods.CreateTable<Lookups>();
+
             Assert.True(await SyncData.SyncDown());
 
             // Acme's active and ended campaigns; Bright Foods has not approved the user yet.

@@ -64,6 +64,10 @@ namespace TorreNex.Tests
             // Another capture type with the same sqliteid gets its own picture row.
             DBMethods.InsertCapture(new SKUCapture { productid = 4, picturepath = "c.jpg" });
             Assert.Equal(new[] { "CampaignCapture", "SKUCapture" }, DBMethods.SelectAll<PictureCaptures>().Select(p => p.type).OrderBy(t => t));
+
+            // Deleting the campaign capture's picture leaves the SKU capture's, which has the same key.
+            Assert.Equal(1, DBMethods.DeletePictureAudits(picture));
+            Assert.Equal("SKUCapture", Assert.Single(DBMethods.SelectAll<PictureCaptures>()).type);
         }
 
         [Fact]
@@ -114,6 +118,9 @@ namespace TorreNex.Tests
             SetPickerData.Stores<CampaignUniverse>(stores, 2, 1, 0, 10);
             Assert.Equal(new[] { "A North" }, stores.Select(s => s.name));
             Assert.Equal(new[] { 2 }, DBMethods.GetStoresByRetailerAndRegion<CampaignUniverse>(2, 1, 10).Select(s => s.id));
+
+            DBMethods.InsertAll(new[] { new SKUElement { id = 5, productid = 1, name = "500ml" }, new SKUElement { id = 9, productid = 1, name = "2L" } });
+            Assert.Equal("2L", SetPickerData.SKUElements(new ObservableCollection<SKUElement>(), 1, 9).name);
         }
 
         [Fact]

@@ -44,6 +44,8 @@ namespace TorreNex.Tests
         [Fact]
         public void Tiles_OpenTheCompanysActiveProjectsOnly()
         {
+            // A company with no user link on the phone is listed with no projects.
+            DBMethods.InsertSingle(new Company { id = 3, name = "Cobalt Snacks" });
             foreach (var (tile, active, ended) in new[] { ("Trade Campaigns", "Summer Cola Campaign", "Winter Tea Campaign"),
                 ("Element Recon", "Cola Stand Recon", "Tea Poster Recon"), ("New Products", "Cola Zero Listing", "Lemon Soda Listing"),
                 ("Asset Tracking", "Cooler Audit", "Old Cooler Audit") })
@@ -51,6 +53,7 @@ namespace TorreNex.Tests
                 var popup = Tap(tile);
                 Assert.Contains("Acme Beverages | 1", popup);
                 Assert.Contains("Bright Foods | 0", popup);
+                Assert.Contains("Cobalt Snacks | 0", popup);
                 var list = Tap("Acme Beverages");
                 Assert.Contains(active, list);
                 Assert.DoesNotContain(ended, list);

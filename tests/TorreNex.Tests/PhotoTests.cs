@@ -45,6 +45,11 @@ namespace TorreNex.Tests
                 Assert.Equal(new SKSizeI(800, 600), codec.Info.Size);
             }
 
+            // A second photo at once gets its own file.
+            string second = await UIHelper.ResizeAndSave(new MediaFile(Path.Combine(home, "landscape.png")));
+            Assert.NotEqual(saved, second);
+            Assert.True(File.Exists(saved) && File.Exists(second));
+
             // A portrait photo becomes height by width.
             byte[] portrait = Xamarin.Forms.DependencyService.Get<IHelper>().ResizeImage(File.ReadAllBytes(Photo("portrait.png", 900, 1200)), Runtime.PHOTO_ASPECT_WIDTH, Runtime.PHOTO_ASPECT_HEIGHT);
             using (SKCodec codec = SKCodec.Create(new MemoryStream(portrait)))

@@ -93,10 +93,12 @@ namespace TorreNex.Tests
             Do("Log Out");
             Assert.Contains("== Login ==", Do("(Yes)"));
 
-            // Offline only the stored user's email is checked, and nothing is synced.
+            // Offline the stored user's email and password are checked, and nothing is synced.
             Assert.Contains("Unknown username or password", LogIn("peter@acme.example", "locked123"));
             Do("(Cancel)");
-            AssertCounts(LogIn("thandi@acme.example", "anything"), 1);
+            Assert.Contains("Unknown username or password", LogIn("thandi@acme.example", "anything"));
+            Do("(Cancel)");
+            AssertCounts(LogIn("thandi@acme.example", "field123"), 1);
 
             DBMethods.InsertCapture(new CampaignCapture { campaignid = 1, campaignelementid = 1, storeid = 1 });
             Do("Log Out");

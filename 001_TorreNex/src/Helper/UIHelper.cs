@@ -22,14 +22,13 @@ namespace TorreNex.Helper
 
                 MemoryStream ms = new MemoryStream();
                 // The whole photo is buffered in memory before resizing.
-                await SelectedFile.GetStream().CopyToAsync(ms);
+                using (Stream stream = SelectedFile.GetStream())
+                    await stream.CopyToAsync(ms);
 
                 var ImageAsByteArray = ms.ToArray();
 
-                // hh is the 12-hour clock and the name has second resolution, so two photos in the
-                // same second, or twelve hours apart on the same date, get the same name and the
-                // later replaces the earlier.
-                var imageFilename = "photo_" + string.Format("{0:yyyyMMddhhmmss}", DateTime.Now) + ".jpg";
+                // The 24-hour clock to the millisecond, so each photo gets its own name.
+                var imageFilename = "photo_" + string.Format("{0:yyyyMMddHHmmssfff}", DateTime.Now) + ".jpg";
                 var ImageArr = DependencyService.Get<IHelper>().ResizeImage(ImageAsByteArray, Runtime.PHOTO_ASPECT_WIDTH, Runtime.PHOTO_ASPECT_HEIGHT);
 
                 // These calls block on .Result inside an async method.

@@ -12,5 +12,7 @@ namespace TorreNex.Models
         public string apitoken { get; set; }
 
         public UserStatus status { get; set; }
+
+        public string passwordhash { get; set; }
     }
 }

@@ -1357,7 +1357,6 @@ namespace TorreNex.Services
                 var projects = conn.Table<ElementReconProject>().Where(a => a.enddate < DateTime.Now);
                 foreach (ElementReconProject project in projects)
                 {
-                    // Recon elements themselves are not deleted here, only their captures.
                     var elements = conn.Table<ElementReconElement>().Where(a => a.campaignid == project.id);
                     foreach (ElementReconElement element in elements)
                     {
@@ -1365,6 +1364,10 @@ namespace TorreNex.Services
                         foreach (ElementReconCapture capture in captures)
                             conn.Delete(capture);
                     }
+
+                    elements = conn.Table<ElementReconElement>().Where(a => a.campaignid == project.id);
+                    foreach (ElementReconElement element in elements)
+                        conn.Delete(element);
 
                     // Recon captures are also deleted by project, which catches captures not
                     // reached through an element.
@@ -1413,10 +1416,9 @@ namespace TorreNex.Services
         {
             using (SQLite.SQLiteConnection conn = SqliteDB.UserDBConnection)
             {
-                // Removes every picture with this sqliteid, whatever its type. A capture in
-                // another table with the same key would lose its picture as well.
-                var query = string.Format("DELETE FROM PictureCaptures WHERE sqliteid = {0}", picture.sqliteid);
-                return conn.Query<PictureCaptures>(query).Count();
+                // Removes the picture with this sqliteid and capture type, as the same key can
+                // exist in several capture tables; returns how many rows went.
+                return conn.Execute("DELETE FROM PictureCaptures WHERE sqliteid = ? AND type = ?", picture.sqliteid, picture.type);
             }
         }
         

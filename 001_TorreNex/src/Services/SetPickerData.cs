@@ -263,10 +263,7 @@ namespace TorreNex.Services
             {
                 skuElementsCollection.Add(item);
             }
-            // Unlike the other element helpers, this indexes the list by position rather than
-            // matching an id. A value outside 0..Count-1 throws ArgumentOutOfRangeException
-            // instead of returning a blank item.
-            return skuElementsCollection[selectedSKUElementId];
+            return skuElementsCollection.FirstOrDefault(u => u.id == selectedSKUElementId) ?? new Models.SKUElement();
         }
     }
 }

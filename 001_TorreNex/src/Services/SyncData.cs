@@ -91,7 +91,10 @@ namespace TorreNex.Services
                             }
                         }
 
-                        conn.Commit();
+                        if (success)
+                            conn.Commit();
+                        else
+                            conn.Rollback();
                     }
                 }).ConfigureAwait(false);
 
@@ -140,7 +143,7 @@ namespace TorreNex.Services
             {
                 Runtime.SyncLog += "Exception UnScyncedUpData: " + ex.Message + System.Environment.NewLine;
                 Runtime.LastErrorMessage = "Unsynchronised data. Cannot download new data.";
-                return false;
+                return true;
             }
         }
 
@@ -255,7 +258,8 @@ namespace TorreNex.Services
                 var pictures = DBMethods.GetElementsWithStatus<PictureCaptures>(SyncResultCode.NotSynced);
                 if (pictures != null && pictures.Count > 0)
                 {
-                    await SyncPicture(pictures);
+                    if (!await SyncPicture(pictures))
+                        success = false;
                 }
           
 
@@ -286,6 +290,8 @@ namespace TorreNex.Services
                 if (pictures == null || pictures.Count == 0)
                 { return true; }
 
+                bool synced = true;
+
                 foreach (PictureCaptures picture in pictures)
                 {
                     Runtime.SyncLog += "SyncPicture " + picture.picturepath + System.Environment.NewLine;
@@ -297,14 +303,14 @@ namespace TorreNex.Services
                         DBMethods.DeletePictureAudits(picture);
                         DependencyService.Get<IDeleteImage>().Delete(picture.picturepath);
                     }
-                    else { Runtime.SyncLog += "SyncPicture Failed"; }
+                    else { Runtime.SyncLog += "SyncPicture Failed"; synced = false; }
                 }
-                return true;
+                return synced;
             }
             catch (Exception ex)
             {
                 Runtime.LastErrorMessage = "SyncPicture Exception: " + ex.Message;
-                return true;
+                return false;
             }
         }
     }

@@ -83,7 +83,8 @@ namespace TorreNex.ViewCellTemplates
                             {
                                 // The delay caps the wait for a location fix at 15000 ms, which is
                                 // 15 seconds.
-                                if (await Task.WhenAny(GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == GPSLocation.Instance.RefreshCurrentLocation())
+                                var location = GPSLocation.Instance.RefreshCurrentLocation();
+                                if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                                 {
                                     try
                                     {
@@ -91,6 +92,7 @@ namespace TorreNex.ViewCellTemplates
                                         // wording of "Store could not be found." sends that case
                                         // to the generic alert instead.
                                         await DBMethods.RefreshCache(typeof(CampaignUniverse), campaign_project.id);
+                                        await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
@@ -103,14 +105,13 @@ namespace TorreNex.ViewCellTemplates
                                             UserDialogs.Instance.Alert(x.Message, "Alert");
                                         }
                                     }
-
-                                    await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
                                 }
                                 else
                                 {
                                     try
                                     {
                                         await DBMethods.RefreshCache(typeof(CampaignUniverse), campaign_project.id);
+                                        await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
@@ -123,7 +124,6 @@ namespace TorreNex.ViewCellTemplates
                                             UserDialogs.Instance.Alert(x.Message, "Alert");
                                         }
                                     }
-                                    await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
                                 }
                             }
                         }
@@ -132,17 +132,19 @@ namespace TorreNex.ViewCellTemplates
                             npd_project = BindingContext as NPDProject;
                             using (UserDialogs.Instance.Loading("Detecting Location...", null, null, true, MaskType.None))
                             {
-                                if (await Task.WhenAny(GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == GPSLocation.Instance.RefreshCurrentLocation())
+                                var location = GPSLocation.Instance.RefreshCurrentLocation();
+                                if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                                 {
                                     try
                                     {
                                         await DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
+                                        await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
                                         if (x.Message == "Store could not be found.")
                                         {
-                                            await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
+                                            await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                         }
                                         else
                                         {
@@ -150,26 +152,25 @@ namespace TorreNex.ViewCellTemplates
                                         }
                                     }
                                     
-                                    await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                 }
                                 else
                                 {
                                     try
                                     {
                                         await DBMethods.RefreshCache(typeof(NPDUniverse), npd_project.id);
+                                        await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
                                         if (x.Message == "Store could not be found.")
                                         {
-                                            await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
+                                            await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                         }
                                         else
                                         {
                                             UserDialogs.Instance.Alert(x.Message, "Alert");
                                         }
                                     }
-                                    await Navigation.PushAsync(new CaptureNPD(DBMethods.GetNPDProjectByPk(npd_project.id)), false);
                                 }
                             }
                         }
@@ -178,43 +179,44 @@ namespace TorreNex.ViewCellTemplates
                             asset_project = BindingContext as AssetProject;
                             using (UserDialogs.Instance.Loading("Detecting Location...", null, null, true, MaskType.None))
                             {
-                                if (await Task.WhenAny(GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == GPSLocation.Instance.RefreshCurrentLocation())
+                                var location = GPSLocation.Instance.RefreshCurrentLocation();
+                                if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                                 {
                                     try
                                     {
                                         await DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
+                                        await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
                                         if (x.Message == "Store could not be found.")
                                         {
-                                            await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
+                                            await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                         }
                                         else
                                         {
                                             UserDialogs.Instance.Alert(x.Message, "Alert");
                                         }
                                     }
-                                    await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                 }
                                 else
                                 {
                                     try
                                     {
                                         await DBMethods.RefreshCache(typeof(AssetUniverse), asset_project.id);
+                                        await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                     }
                                     catch (Exception x)
                                     {
                                         if (x.Message == "Store could not be found.")
                                         {
-                                            await Navigation.PushAsync(new CaptureCampaign(DBMethods.GetCampaignProjectByPk(campaign_project.id)), false);
+                                            await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                         }
                                         else
                                         {
                                             UserDialogs.Instance.Alert(x.Message, "Alert");
                                         }
                                     }
-                                    await Navigation.PushAsync(new CaptureAsset(DBMethods.GetAssetProjectByPk(asset_project.id)), false);
                                 }
                             }   
                         }   

@@ -122,15 +122,15 @@ namespace TorreNex.ViewCellTemplates
                         if (hasScanned)
                             return;
 
-                        // Scanning is stopped here on the callback's thread, before the work below
-                        // is queued.
+                        // Scanning is stopped and the flag set here on the callback's thread, before
+                        // the work below is queued.
                         captureQRCode.IsScanning = false;
+                        hasScanned = true;
 
                         // Database lookup, dialogs and navigation run on the UI thread, not on the
                         // scanner's callback thread.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            hasScanned = true;
                             // A null result means the code does not match an element of this
                             // project, which leads to the InvalidBarcode message.
                             CampaignCapture element = DBMethods.GetElementReconByBarcode(result.Text, project);
@@ -143,11 +143,13 @@ namespace TorreNex.ViewCellTemplates
                                 {
                                     // Waits at most 15000 ms (15 s) for a location fix before
                                     // going on.
-                                    if (await Task.WhenAny(GPSLocation.Instance.RefreshCurrentLocation(), Task.Delay(15000)) == GPSLocation.Instance.RefreshCurrentLocation())
+                                    var location = GPSLocation.Instance.RefreshCurrentLocation();
+                                    if (await Task.WhenAny(location, Task.Delay(15000)) == location)
                                     {
                                         try
                                         {
                                             await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await Navigation.PushAsync(new CaptureRecon(element, project), false);
                                         }
                                         catch (Exception exception)
                                         {
@@ -158,14 +160,13 @@ namespace TorreNex.ViewCellTemplates
                                             else
                                                 Acr.UserDialogs.UserDialogs.Instance.Alert(exception.Message, "Alert", null);
                                         }
-
-                                        await Navigation.PushAsync(new CaptureRecon(element, project), false);
                                     }
                                     else
                                     {
                                         try
                                         {
                                             await DBMethods.RefreshCache(typeof(ElementReconUniverse), project.campaignid);
+                                            await Navigation.PushAsync(new CaptureRecon(element, project), false);
                                         }
                                         catch (Exception exception)
                                         {
@@ -174,8 +175,6 @@ namespace TorreNex.ViewCellTemplates
                                             else
                                                 Acr.UserDialogs.UserDialogs.Instance.Alert(exception.Message, "Alert", null);
                                         }
-
-                                        await Navigation.PushAsync(new CaptureRecon(element, project), false);
                                     }
                                 }
                             }

@@ -101,8 +101,9 @@ namespace TorreNex.ViewModels
                         // Reached only when the insert did not throw.
                         await Navigation.PushPopupAsync(popUp, false);
                     }
-                    catch (Exception)
+                    catch (Exception x)
                     {
+                        Acr.UserDialogs.UserDialogs.Instance.Alert(x.Message, "Alert");
                     }
 
 

@@ -9,6 +9,7 @@ using TorreNex.Services.RestResponse;
 using TorreNex.Views;
 using Xamarin.Forms;
 using System;
+using System.Security.Cryptography;
 
 namespace TorreNex.ViewModels {
 	public class Login
@@ -58,6 +59,16 @@ namespace TorreNex.ViewModels {
 			}
 		}
 
+		/// <summary>
+		/// A salted hash of the password, kept with the user at each login so that an offline login
+		/// can check the password; the salt is read from the stored hash, or made new.
+		/// </summary>
+		static string PasswordHash(string password, string stored = null)
+		{
+			byte[] salt = stored == null ? RandomNumberGenerator.GetBytes(16) : Convert.FromBase64String(stored.Split(':')[0]);
+			return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(password ?? "", salt, 100000, HashAlgorithmName.SHA256, 32));
+		}
+
 		public void TryLogin(TorreNex.Models.Users dummy)
 		{
 			if (DBMethods.GetUser().status > UserStatus.Inactive)
@@ -84,7 +95,8 @@ namespace TorreNex.ViewModels {
 							initialResponse = await GetClient.Login(username, password);
 						}
 					}
-					else if (username != null && DBMethods.RecentUser() != null && DBMethods.RecentUser().email.ToLower() == username.ToLower())
+					else if (username != null && DBMethods.RecentUser() != null && DBMethods.RecentUser().email.ToLower() == username.ToLower()
+						&& DBMethods.RecentUser().passwordhash != null && PasswordHash(password, DBMethods.RecentUser().passwordhash) == DBMethods.RecentUser().passwordhash)
 					{
 						initialResponse = new InitialResponse
 						{
@@ -121,6 +133,7 @@ namespace TorreNex.ViewModels {
 					}
 
 					user = initialResponse.data.userrs;
+					user.passwordhash = PasswordHash(password);
 
 					if (user.status == UserStatus.Active)
 					{
@@ -132,7 +145,7 @@ namespace TorreNex.ViewModels {
 						if (setSuccess)
 							OnLoggedIn();
 						else
-							throw new Exception("User information could not be updated");
+							UserDialogs.Instance.Alert("User information could not be updated", "Error", null);
 					}
 					else if (user.status == UserStatus.Inactive)
 					{

@@ -42,23 +42,22 @@ namespace TorreNex.ViewModels
                 foreach (var item in Companies)
                 {
                     // The filters below match on the companyid of the company's first user. If the
-                    // company has no user, this is null, and the first project row tested throws.
-                    // That ends the whole loop in the catch, so later companies get no entry.
+                    // company has no user, none of its projects match and its count is 0.
                     var user = DBMethods.GetCompanyUsers(item.id).FirstOrDefault();
                     // An unknown type matches no case, so the company's entry gets a count of 0.
                     switch (SelectedItem)
                     {
                         case "Campaigns":
-                            Count = DBMethods.SelectAll<CampaignProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user.companyid == e.companyid).Count;
+                            Count = DBMethods.SelectAll<CampaignProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user?.companyid == e.companyid).Count;
                             break;
                         case "Recon":
-                            Count = DBMethods.SelectAll<ElementReconProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user.companyid == e.companyid).Count;
+                            Count = DBMethods.SelectAll<ElementReconProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user?.companyid == e.companyid).Count;
                             break;
                         case "New Products":
-                            Count = DBMethods.SelectAll<NPDProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user.companyid == e.companyid).Count;
+                            Count = DBMethods.SelectAll<NPDProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user?.companyid == e.companyid).Count;
                             break;
                         case "Assets":
-                            Count = DBMethods.SelectAll<AssetProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user.companyid == e.companyid).Count;
+                            Count = DBMethods.SelectAll<AssetProject>().FindAll(e => e.enddate >= endDate && e.startdate <= startDate && user?.companyid == e.companyid).Count;
                             break;
                     }
                     InfoWrapper.Add(new CampaignCountWrapper() { Company = item, ProjectCount = Count });

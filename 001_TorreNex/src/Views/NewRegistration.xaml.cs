@@ -1,3 +1,4 @@
+using System.Linq;
 using TorreNex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -24,8 +25,15 @@ namespace TorreNex.Views
 		}
 
 		/// <summary>
-		/// Unsubscribe only when the finalizer runs.
+		/// A popped page stops taking the message, so it can't insert a page before itself.
 		/// </summary>
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			if (!Navigation.NavigationStack.Contains(this))
+				MessagingCenter.Unsubscribe<ViewModels.NewRegistration>(this, "New User Login");
+		}
+
 		~NewRegistration()
 		{
 			MessagingCenter.Unsubscribe<ViewModels.NewRegistration>(this, "New User Login");
