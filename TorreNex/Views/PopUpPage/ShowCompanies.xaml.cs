@@ -1,15 +1,16 @@
 using System;
 using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace TorreNex.Views.PopUpPage {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ShowCompanies : global::Rg.Plugins.Popup.Pages.PopupPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ShowCompanies : PopupPage {
         private string selection;
         
         public ShowCompanies(string selectedType) {
-            this.InitializeComponent ();
+            InitializeComponent();
             selection = selectedType;
             // The view model gets this page's Navigation so it can navigate from within the popup.
             var vm = new TorreNex.ViewModels.ShowCompanies(selectedType);
@@ -19,12 +20,12 @@ namespace TorreNex.Views.PopUpPage {
         
         private async void OpenSelection(object sender, ItemTappedEventArgs e)
         {
-            var temp = sender as ListView;
+            var list = sender as ListView;
             var campWrapper = e.Item as TorreNex.Models.CampaignCountWrapper;
             var compChosen = campWrapper.Company;
             // Clearing the selection means the row doesn't stay highlighted, and the same company
             // can be tapped again later.
-            temp.SelectedItem = null;
+            list.SelectedItem = null;
                 await Navigation.PushAsync(new ListItems(selection, compChosen), false);
                     // The popup is dismissed only after the item list has been pushed, so the list
                     // page is already in place beneath it when it closes.
