@@ -101,11 +101,11 @@ namespace Torrenex.Services
 						{
 							using (var content = response.Content)
 							{
-								var jsonAlt = await content.ReadAsStringAsync();
+								var body = await content.ReadAsStringAsync();
 
-								if (jsonAlt != null)
+								if (body != null)
 								{
-									return jsonAlt;
+									return body;
 								}
 							}
 						}

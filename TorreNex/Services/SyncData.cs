@@ -18,8 +18,8 @@ namespace TorreNex.Services
     {   
         public static async Task<Boolean> SyncCheck()
         {
-            bool data = await Client.GetClient.CheckForUpdates();
-            if (data)
+            bool hasUpdates = await Client.GetClient.CheckForUpdates();
+            if (hasUpdates)
             {
                 if (App.delayCount > 4)
                 {

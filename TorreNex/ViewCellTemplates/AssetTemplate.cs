@@ -37,8 +37,8 @@ namespace TorreNex.ViewCellTemplates
             Navigation = TorreNex.ViewModels.ViewAsset.Navigation;
             // This recognizer has a command that does nothing. It is attached to bufferLayout
             // before imageTap, so both sit on the same layout.
-            var dummyComable = new TapGestureRecognizer();
-            dummyComable.Command = new Command(() =>
+            var emptyCommand = new TapGestureRecognizer();
+            emptyCommand.Command = new Command(() =>
             {
                 return;
 
@@ -60,13 +60,13 @@ namespace TorreNex.ViewCellTemplates
 
                         // Both values come from the hidden labels below, not from _currentAsset,
                         // so they hold whatever the binding last wrote into them.
-                        string ask = await GetClient.Get_Asset_Picture(this.elementId.Text, this.qrCode.Text);
+                        string picturePath = await GetClient.Get_Asset_Picture(this.elementId.Text, this.qrCode.Text);
                      
                         // An empty or whitespace result counts as no picture.
-                        if(!String.IsNullOrWhiteSpace(ask))
+                        if(!String.IsNullOrWhiteSpace(picturePath))
                         {
                             // This uses App.nav rather than the cell's Navigation field.
-                            await App.nav.PushAsync(new ShowPicture(ask));
+                            await App.nav.PushAsync(new ShowPicture(picturePath));
                         }
                         else
                         {
@@ -120,7 +120,7 @@ namespace TorreNex.ViewCellTemplates
 
             qrCode = new Label { Style = (Style)Application.Current.Resources["campaignListDetail"], VerticalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Start, HeightRequest = 0, WidthRequest = 0 };
 
-            bufferLayout.GestureRecognizers.Add(dummyComable);
+            bufferLayout.GestureRecognizers.Add(emptyCommand);
             description.SetBinding(Label.TextProperty, "capturedAsset.name");
             // The {0:N} format only changes numeric values. A string qrcode passes through as
             // plain text after the prefix.

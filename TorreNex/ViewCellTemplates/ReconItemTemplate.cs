@@ -46,7 +46,7 @@ namespace TorreNex.ViewCellTemplates
                 })
             };
 
-            TapGestureRecognizer capteTapGestureRecognizer = new TapGestureRecognizer
+            TapGestureRecognizer captureTapGestureRecognizer = new TapGestureRecognizer
             {
                 Command = GetQR
             };
@@ -69,7 +69,7 @@ namespace TorreNex.ViewCellTemplates
 
             bufferLayout.GestureRecognizers.Add(bufferLayoutTapGestureRecognizer);
             view.GestureRecognizers.Add(viewTapGestureRecognizer);
-            capture.GestureRecognizers.Add(capteTapGestureRecognizer);
+            capture.GestureRecognizers.Add(captureTapGestureRecognizer);
 
             detailLayout.Children.Add(date);
 

@@ -142,12 +142,12 @@ namespace TorreNex.ViewModels
                             UserDialogs.Instance.HideLoading();
                             throw new Exception("Please make sure that all information is entered.");
                         }
-                        RegistrationResponse _companyCheck = await GetClient.Register_User(NewUser);
-                        if (_companyCheck.success)
+                        RegistrationResponse _response = await GetClient.Register_User(NewUser);
+                        if (_response.success)
                         {
                             // This is awaited before popping, so the server message shows while
                             // this page is still open.
-                            await UserDialogs.Instance.AlertAsync(_companyCheck.message, "Alert");
+                            await UserDialogs.Instance.AlertAsync(_response.message, "Alert");
 
                             await Navigation.PopAsync();
                             UserDialogs.Instance.HideLoading();
@@ -155,8 +155,8 @@ namespace TorreNex.ViewModels
                         }
                         // Server rejections show the server's message. Validation and network
                         // exceptions show their own message in the catch.
-                        if (!_companyCheck.success)
-                            await UserDialogs.Instance.AlertAsync(_companyCheck.message, "Error");
+                        if (!_response.success)
+                            await UserDialogs.Instance.AlertAsync(_response.message, "Error");
                     }
                     catch (Exception ex)
                     {

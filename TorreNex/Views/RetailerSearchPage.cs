@@ -87,16 +87,16 @@ namespace TorreNex.Views
 
             var _retailerCell = new DataTemplate(() => {
 
-                Label bolder = new Label
+                Label nameLabel = new Label
                 {
                     TextColor = Color.White,
                     Margin = 12,
                     VerticalTextAlignment= TextAlignment.Center
                 };
 
-                bolder.SetBinding(Label.TextProperty, new Binding("name"));
+                nameLabel.SetBinding(Label.TextProperty, new Binding("name"));
 
-                return new ViewCell { View = bolder };
+                return new ViewCell { View = nameLabel };
             });
 
             _valueList = new ListView

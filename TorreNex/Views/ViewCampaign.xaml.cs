@@ -118,12 +118,12 @@ namespace TorreNex.Views
                 // the same region split. After the loop, the property holds only the last
                 // element's split.
                 ElementSplit = new List<ElementSplit>();
-                foreach (var items in nextCampaignQuantityResult)
+                foreach (var regionQuantity in nextCampaignQuantityResult)
                 {
                     ElementSplit.Add(new ElementSplit
                         {
-                            region = DBMethods.GetRegionByPk(items.regionid).name,
-                            quantity = items.quantity.ToString()
+                            region = DBMethods.GetRegionByPk(regionQuantity.regionid).name,
+                            quantity = regionQuantity.quantity.ToString()
                         });
                 }
                 CampaignWrapper.Add(
@@ -135,12 +135,12 @@ namespace TorreNex.Views
             }
 
             
-            foreach (var  elements in CampaignWrapper)
+            foreach (var wrapper in CampaignWrapper)
             {
                 CampaignInfoTemplate nextCampaignInfo = new CampaignInfoTemplate();
                 // The binding paths below are relative to CampaignViewWrapper and must match its
                 // property names exactly.
-                nextCampaignInfo.BindingContext = elements;                
+                nextCampaignInfo.BindingContext = wrapper;                
                 nextCampaignInfo.RegionInfoListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "Regiondetails");
                 nextCampaignInfo.ElementNameValue.SetBinding(Label.TextProperty, "Element.name");
                 nextCampaignInfo.ElementImage.SetBinding(Image.SourceProperty, "Element.imagefilename");

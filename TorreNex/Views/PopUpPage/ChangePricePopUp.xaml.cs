@@ -42,8 +42,8 @@ namespace TorreNex.Views.PopUpPage
             {
                 // Joined with '.' and parsed with the invariant culture, so the decimal point is
                 // read the same on any device locale.
-                string cents = lblRands.Text + "." + lblCents.Text;
-                string tempPrice = String.Format("{0:0.00}", cents);
+                string priceText = lblRands.Text + "." + lblCents.Text;
+                string tempPrice = String.Format("{0:0.00}", priceText);
                 this.newPrice = Single.Parse(tempPrice, CultureInfo.InvariantCulture);
                 if (newPrice >= 0)
                 {

@@ -41,8 +41,8 @@ namespace TorreNex.Views.PopUpPage
         /// </summary>
         private void ItemSelectionEvent(Object sender,ItemTappedEventArgs e)
         {
-            ListView ItemSel = sender as ListView;
-            ItemSel.SelectedItem = null;
+            ListView list = sender as ListView;
+            list.SelectedItem = null;
         }
 
     }
