@@ -124,9 +124,7 @@ namespace TorreNex.Services
                 formats.Add(BarcodeFormat.PLESSEY);
                 formats.Add(BarcodeFormat.MAXICODE);
                 options.PossibleFormats = formats;
-                ZXingScannerPage ZxingPage = new ZXingScannerPage(options);
-
-                return ZxingPage;
+                return new ZXingScannerPage(options);
             }
         }
 

@@ -1440,7 +1440,6 @@ namespace TorreNex.Services
                 // excluding the capture itself (by sqliteid), and across all elements and stores.
                 if (element.hasqrcode)
                 {
-                    var captures = conn.Table<AssetCapture>().ToList();
                     return conn.Table<AssetCapture>().Count(c => c.qrcode == capture.qrcode && c.sqliteid != capture.sqliteid);
                 }
 

@@ -19,8 +19,7 @@ namespace TorreNex.Services
         {
             // Needs an IHelper registered for the platform, or Get returns null and this call
             // throws.
-            string policy = DependencyService.Get<IHelper>().ReadFile(filename);
-            return policy;
+            return DependencyService.Get<IHelper>().ReadFile(filename);
         }
         public static void WritePolicy(string filename, string contents)
         {

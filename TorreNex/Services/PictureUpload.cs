@@ -23,8 +23,7 @@ namespace TorreNex.Services
 
             // The open stream is owned by the returned content and stays open until that content
             // is disposed.
-            StreamContent streamContent = new StreamContent(picData);
-            return streamContent;
+            return new StreamContent(picData);
         }
     }
 }

@@ -46,8 +46,7 @@ namespace Torrenex.Services
 					// must not be null.
 					if (ParamObject != null && ParamObject.GetType() == typeof(NewUser))
 					{
-						var user = new NewUser();
-						user = ParamObject as NewUser;
+						var user = ParamObject as NewUser;
 						Parameters.Add(new KeyValuePair<string, string>("name", user.name));
 						Parameters.Add(new KeyValuePair<string, string>("surname", user.surname));
 						Parameters.Add(new KeyValuePair<string, string>("password", user.password));

@@ -70,7 +70,7 @@ namespace TorreNex.Services
         public static Models.Regions SetRegionStore<T>(Models.Stores selectedStore)
         {
             // First() throws when the store has no region. It never returns null.
-            return DBMethods.GetStoreRegions((int)selectedStore.id).First();
+            return DBMethods.GetStoreRegions(selectedStore.id).First();
         }
         /// <summary>
         /// Populates retailer base on selection of Region rowids

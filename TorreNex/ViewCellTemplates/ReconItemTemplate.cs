@@ -105,7 +105,6 @@ namespace TorreNex.ViewCellTemplates
             {
                 return new Command(async () =>
                 {
-                    project = new ElementReconProject();
                     // The first project whose name equals the shown text is used, so project names
                     // are expected to be unique.
                     project = DBMethods.SelectAll<ElementReconProject>().Find(n => n.name == name.Text);

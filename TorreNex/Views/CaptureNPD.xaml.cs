@@ -67,7 +67,7 @@ namespace TorreNex.Views
             element = selected;
             ScanResult.Instance.Barcode = element.barcode;
             ScanResult.Instance.Name = element.name;
-            ScanResult.Instance.recsellingprice = (float)element.recsellingprice;
+            ScanResult.Instance.recsellingprice = element.recsellingprice;
             btnElement.Text = ScanResult.Instance.Name;
             lblCode.Text = "Barcode: " + ScanResult.Instance.Barcode;
             lblPrice.Text = string.Format(CultureInfo.InvariantCulture, "Price: R{0:0.00}", ScanResult.Instance.recsellingprice);

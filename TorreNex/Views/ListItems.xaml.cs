@@ -41,7 +41,6 @@ namespace TorreNex.Views
                 // starts by 23:59:59, e.g. start today 15:00 and end today 09:00 both match.
                 var endDate = DateTime.Now.Date;
                 var startDate = DateTime.Now.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
-                var allCampaigns = DBMethods.SelectAll<CampaignProject>();
 
 
                 switch (SelectedItem)

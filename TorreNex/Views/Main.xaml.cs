@@ -104,7 +104,7 @@ namespace TorreNex.Views
                     {
                         // Cleared so the log holds only this logout's sync.
                         Runtime.SyncLog = "";
-                        using (var userDia = UserDialogs.Instance.Loading("Logging Out...", null, null, true, MaskType.Black))
+                        using (UserDialogs.Instance.Loading("Logging Out...", null, null, true, MaskType.Black))
                         {
                             // Pops only if the upload succeeded and nothing remains unsynced;
                             // otherwise the user stays logged in with no message.

@@ -32,7 +32,6 @@ namespace TorreNex.Views
         /// </summary>
         public RetailerSearchPage(ObservableCollection<Retailers> RetailersCollection)
         {
-            _retailer = new ObservableCollection<Retailers>();
             _retailer = RetailersCollection;
 
             // Eight-digit hex is ARGB, so E6 gives a mostly opaque black backdrop behind the

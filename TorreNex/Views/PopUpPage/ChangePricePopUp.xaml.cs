@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
 using Newtonsoft.Json;
+using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -43,15 +44,14 @@ namespace TorreNex.Views.PopUpPage
                 // Joined with '.' and parsed with the invariant culture, so the decimal point is
                 // read the same on any device locale.
                 string priceText = lblRands.Text + "." + lblCents.Text;
-                string tempPrice = String.Format("{0:0.00}", priceText);
-                this.newPrice = Single.Parse(tempPrice, CultureInfo.InvariantCulture);
+                this.newPrice = Single.Parse(priceText, CultureInfo.InvariantCulture);
                 if (newPrice >= 0)
                 {
                     
                     // Subscribers to "ChangePrice" get the float before the popup closes; when the
                     // input fails to parse, the same alert is shown instead.
                     MessagingCenter.Send<ChangePricePopUp, float>(this, "ChangePrice", newPrice);
-                    Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(false);
+                    PopupNavigation.PopAsync(false);
                     
                 }
                 else
@@ -60,9 +60,8 @@ namespace TorreNex.Views.PopUpPage
                     return;
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string exceptmessage = exc.Message;
                 this.DisplayAlert("Alert", "Please enter a valid value", "OK");
                 return;
             }
@@ -77,7 +76,7 @@ namespace TorreNex.Views.PopUpPage
                 // Closes without sending a price.
                 return new Command((sender) =>
            {
-               Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(Navigation, true);
+               Navigation.PopPopupAsync(true);
            });
 
             }

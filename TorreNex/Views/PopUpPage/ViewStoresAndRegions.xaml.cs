@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TorreNex.Models;
 using Rg.Plugins.Popup.Animations;
+using Rg.Plugins.Popup.Extensions;
 
 
 namespace TorreNex.Views.PopUpPage
@@ -32,7 +33,7 @@ namespace TorreNex.Views.PopUpPage
 
         private void ClosePopup(Object sender, EventArgs e)
         {
-            Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(Navigation, true);
+            Navigation.PopPopupAsync(true);
         }
 
         /// <summary>
