@@ -141,20 +141,16 @@ namespace TorreNex.Views
             switch (SelectedItem)
             {
                 case "Campaigns":
-                    var campaignArray = ((sender as ListView).BindingContext as ObservableCollection<CampaignProject>);
-                    lvItems.ItemsSource = campaignArray;
+                    lvItems.ItemsSource = (sender as ListView).BindingContext as ObservableCollection<CampaignProject>;
                     break;
                 case "New Products":
-                    var skuArray = ((sender as ListView).BindingContext as ObservableCollection<NPDProject>);
-                    lvItems.ItemsSource = skuArray;
+                    lvItems.ItemsSource = (sender as ListView).BindingContext as ObservableCollection<NPDProject>;
                     break;
                 case "Recon":
-                    var reconArray = ((sender as ListView).BindingContext as ObservableCollection<ElementReconProject>);
-                    lvItems.ItemsSource = reconArray;
+                    lvItems.ItemsSource = (sender as ListView).BindingContext as ObservableCollection<ElementReconProject>;
                     break;
                 case "Assets":
-                    var assetArray = ((sender as ListView).BindingContext as ObservableCollection<AssetProject>);
-                    lvItems.ItemsSource = assetArray;
+                    lvItems.ItemsSource = (sender as ListView).BindingContext as ObservableCollection<AssetProject>;
                     break;
             }
         }
