@@ -95,19 +95,19 @@ namespace TorreNex.ViewModels {
 							initialResponse = await GetClient.Login(username, password);
 						}
 					}
-					else if (username != null && DBMethods.RecentUser() != null && DBMethods.RecentUser().email.ToLower() == username.ToLower()
-						&& DBMethods.RecentUser().passwordhash != null && PasswordHash(password, DBMethods.RecentUser().passwordhash) == DBMethods.RecentUser().passwordhash)
+					else if (username != null && DBMethods.RecentUser() is Users recent && recent.email.ToLower() == username.ToLower()
+						&& recent.passwordhash != null && PasswordHash(password, recent.passwordhash) == recent.passwordhash)
 					{
 						initialResponse = new InitialResponse
 						{
 							data = new UserData
 							{
-								userrs = DBMethods.RecentUser(),
+								userrs = recent,
 								companyuserrs = DBMethods.GetAllCompanyUsers()
 							},
 							success = true,
 							message = "Offline authenticated",
-							token = DBMethods.RecentUser().apitoken
+							token = recent.apitoken
 						};
 					}
 					else
